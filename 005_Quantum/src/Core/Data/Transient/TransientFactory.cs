@@ -1,0 +1,6 @@
+namespace Quantum.Core.Data.Transient
+{
+    public class TransientFactory : Transient<TransientFactory>
+    {
+    }
+}

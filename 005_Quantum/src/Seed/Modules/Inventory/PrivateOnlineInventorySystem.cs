@@ -1,0 +1,43 @@
+using Quantum.Core.Data.Transient;
+using Quantum.Core.Systems;
+
+using Mirror;
+
+using UnityEngine;
+using UnityEngine.Scripting;
+using UnityEngine.Windows;
+
+namespace Quantum.Seed.Modules.Inventory
+{
+    public abstract class PrivateOnlineInventorySystem : BaseOnlineInventorySystem
+    {
+        [Command]
+        public override void cmdAddItem( ITransient _item , bool _sendRelations )
+        {
+            add( _item , _sendRelations );
+        }
+
+        [Command]
+        public override void cmdUpdateItem( ITransient _item , bool _sendRelations )
+        {
+            update( _item , _sendRelations );
+        }
+
+        [Command]
+        public override void cmdTransfer( ITransient _item , NetworkIdentity _target , bool _transferRelations )
+        {
+            IInventorySystem target = _target.GetComponent<IInventorySystem>();
+
+            if ( target != null )
+            {
+                transfer( _item , target , _transferRelations );
+            }
+        }
+
+        [Command]
+        public override void cmdRemoveItem( ITransient _item , bool _destroyItem , bool _destroyRelations )
+        {
+            remove( _item , _destroyItem , _destroyRelations );
+        }
+    }
+}
