@@ -1,0 +1,9 @@
+namespace Quantum.Entities
+{
+	/// <summary>
+	/// Represents an item.
+	/// </summary>
+	public class Item
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Quantum.Entities
+{
+	/// <summary>
+	/// Represents a person.
+	/// </summary>
+	public class Person
+	{
+	}
+}
