@@ -95,7 +95,7 @@ namespace Photon.Web.Api.Client
             query.NotNullAdd(nameof(start), start);
             query.NotNullAdd(nameof(count), count);
 
-            using (HttpResponseMessage response = await Client.GetAsync($"account/details/{query.ToQueryString()}").ConfigureAwait(continueOnCapturedContext: false))
+            using (HttpResponseMessage response = await Client.GetAsync($"account/announcements/{query.ToQueryString()}").ConfigureAwait(continueOnCapturedContext: false))
             {
                 await AssertSuccessAsync(response).ConfigureAwait(continueOnCapturedContext: false);
 
