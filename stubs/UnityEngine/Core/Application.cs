@@ -1,23 +1,18 @@
 // Stand-in for Unity's UnityEngine.Application, PlayerPrefs, Cursor and SystemInfo (not the real engine): paths beside the program, values read from this machine.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
+using System.Collections.Generic;
 using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
+using System.Runtime.InteropServices;
 
 namespace UnityEngine {
-    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
-
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
     public static class Application {
         static Assembly Entry => Assembly.GetEntryAssembly() ?? typeof(Application).Assembly;
 
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Assets");
         public static string streamingAssetsPath => dataPath + "/StreamingAssets";
 
+        // UNITY_PERSISTENT_DATA_PATH if set, else a folder for the product under the temp folder.
         public static string persistentDataPath {
             get {
                 string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
@@ -27,10 +22,9 @@ namespace UnityEngine {
             }
         }
 
+        // The running program's product name and version, as the player settings give them to a built game.
         public static string productName => Entry.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? Entry.GetName().Name;
-        public static string companyName => Entry.GetCustomAttribute<AssemblyCompanyAttribute>()?.Company ?? "";
 
-        // The program's informational version, without a source revision suffix.
         public static string version {
             get {
                 string v = Entry.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? Entry.GetName().Version?.ToString() ?? "";
@@ -40,42 +34,18 @@ namespace UnityEngine {
         }
 
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isFocused { get; internal set; } = true;
 
-        public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
-            : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-
-        public static NetworkReachability internetReachability =>
-            System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
-
-        public static event Action quitting;
-
-        // Sends OnApplicationQuit to the active behaviours and raises quitting; the host program itself keeps running.
-        public static void Quit() {
-            StandInHost.Broadcast("OnApplicationQuit");
-            quitting?.Invoke();
-        }
-
-        public static void Quit(int exitCode) { Quit(); }
-
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
+        // Sends OnApplicationQuit to the active behaviours; the host program itself keeps running.
+        public static void Quit() { StandInHost.Broadcast("OnApplicationQuit"); }
     }
 
-    // Kept in memory for the life of the program (Reset clears it).
+    // Kept in memory for the life of the program (StandInHost.Reset clears it).
     public static class PlayerPrefs {
-        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
-        public static void SetInt(string key, int value) { values[key] = value; }
-        public static void SetFloat(string key, float value) { values[key] = value; }
-        public static void SetString(string key, string value) { values[key] = value; }
-        public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
-        public static void DeleteAll() { values.Clear(); }
-        public static void Save() { }
+        public static void SetFloat(string key, float value) { floats[key] = value; }
+        public static float GetFloat(string key, float defaultValue) { return floats.TryGetValue(key, out float v) ? v : defaultValue; }
+        public static void DeleteAll() { floats.Clear(); }
     }
 
     public enum CursorLockMode { None, Locked, Confined }
@@ -89,40 +59,20 @@ namespace UnityEngine {
 
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
 
-    public enum GraphicsDeviceType { Null = 4, Vulkan = 21, OpenGLCore = 17, Direct3D11 = 2, Metal = 16 }
+    public enum GraphicsDeviceType { Null = 4 }
 
-    // Read from this machine; no graphics device exists, so the graphics fields describe none.
+    // Read from this machine; it has no graphics device, so the graphics values describe none (as a headless player reports).
     public class SystemInfo {
-        public const string unsupportedIdentifier = "n/a";
-
-        // Stable per machine: a hash of the machine id (or host name).
-        public static string deviceUniqueIdentifier {
-            get {
-                string seed = Environment.MachineName;
-                foreach (var file in new[] { "/etc/machine-id", "/var/lib/dbus/machine-id" }) {
-                    if (File.Exists(file)) { seed = File.ReadAllText(file).Trim(); break; }
-                }
-                using var sha = SHA1.Create();
-                return string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes(seed)).Select(b => b.ToString("x2")));
-            }
-        }
-
         public static string deviceName => Environment.MachineName;
-        public static string deviceModel => System.Runtime.InteropServices.RuntimeInformation.OSArchitecture + " PC";
+        public static string deviceModel => RuntimeInformation.OSArchitecture + " PC";
         public static DeviceType deviceType => DeviceType.Desktop;
-        public static string operatingSystem => System.Runtime.InteropServices.RuntimeInformation.OSDescription;
+        public static string operatingSystem => RuntimeInformation.OSDescription;
         public static OperatingSystemFamily operatingSystemFamily => OperatingSystem.IsWindows() ? OperatingSystemFamily.Windows
             : OperatingSystem.IsMacOS() ? OperatingSystemFamily.MacOSX : OperatingSystem.IsLinux() ? OperatingSystemFamily.Linux : OperatingSystemFamily.Other;
         public static int processorCount => Environment.ProcessorCount;
+        public static string processorType => CpuInfo("model name") ?? RuntimeInformation.ProcessArchitecture.ToString();
 
-        public static string processorType {
-            get {
-                string model = CpuInfo("model name");
-                return model ?? System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString();
-            }
-        }
-
-        // MHz, from /proc/cpuinfo where there is one, else 0.
+        // MHz, from /proc/cpuinfo where it says, else 0.
         public static int processorFrequency => double.TryParse(CpuInfo("cpu MHz"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double mhz) ? (int)mhz : 0;
 
         // Megabytes.

@@ -13,16 +13,13 @@ namespace UnityEngine {
 
         public GameObject gameObject => gameObjectValue;
         public Transform transform => gameObjectValue?.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public bool TryGetComponent<T>(out T component) { return gameObject.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>(bool includeInactive = false) { return gameObject.GetComponentInParent<T>(includeInactive); }
-        public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }
 
         internal virtual bool IsEnabled => true;
 
@@ -83,7 +80,7 @@ namespace UnityEngine {
         public Coroutine StartCoroutine(IEnumerator routine) {
             if (routine == null) throw new ArgumentNullException(nameof(routine));
             if (!gameObject.activeInHierarchy) {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
             var co = new Coroutine(this, routine);
@@ -92,31 +89,13 @@ namespace UnityEngine {
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName) {
-            var m = Magic.Find(GetType(), methodName, 0);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-
-        public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
-
         public void StopCoroutine(IEnumerator routine) {
             foreach (var co in coroutines.ToArray()) if (co.Runs(routine)) co.Stop();
         }
 
-        public void StopAllCoroutines() {
+        internal void StopAllCoroutines() {
             foreach (var co in coroutines.ToArray()) co.Stop();
         }
-
-        public void Invoke(string methodName, float time) {
-            StartCoroutine(InvokeLater(methodName, time));
-        }
-
-        IEnumerator InvokeLater(string methodName, float time) {
-            yield return new WaitForSeconds(time);
-            Magic.Call(this, methodName);
-        }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     // Finds magic methods (Awake, Update, OnTriggerEnter...) by name, private ones and those of base types too: the most-derived declaration is called once.

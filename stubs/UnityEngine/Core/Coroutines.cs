@@ -13,8 +13,8 @@ namespace UnityEngine {
 
     public class WaitForSecondsRealtime : CustomYieldInstruction {
         readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.unscaledTime + time; }
-        public override bool keepWaiting => Time.unscaledTime < until;
+        public WaitForSecondsRealtime(float time) { until = Time.time + time; }
+        public override bool keepWaiting => Time.time + 1e-4f < until;
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
@@ -28,25 +28,12 @@ namespace UnityEngine {
         public virtual void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     public class AsyncOperation : YieldInstruction {
         bool done;
 
         public bool isDone { get => done; internal set { bool was = done; done = value; if (value && !was) completed?.Invoke(this); } }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
     }
 

@@ -18,7 +18,6 @@ namespace UnityEngine {
         public Transform transform => transformValue;
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => !destroyed && activeSelfValue && (transformValue.parent == null || transformValue.parent.gameObject.activeInHierarchy);
-        public UnityEngine.SceneManagement.Scene scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene();
 
         public GameObject() : this("New Game Object") { }
 
@@ -89,8 +88,6 @@ namespace UnityEngine {
             return default;
         }
 
-        public bool CompareTag(string tag) { return this.tag == tag; }
-
         public void SetActive(bool value) {
             if (destroyed || activeSelfValue == value) return;
             bool was = activeInHierarchy;
@@ -98,10 +95,6 @@ namespace UnityEngine {
             if (!was && activeInHierarchy) ActivateTree();
             else if (was && !activeInHierarchy) DeactivateTree();
         }
-
-        public static GameObject Find(string name) { return all.FirstOrDefault(g => g.activeInHierarchy && g.name == name); }
-
-        public static GameObject FindWithTag(string tag) { return all.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
 
         // Runs Awake and OnEnable for this active object and its active children.
         internal void ActivateTree() {

@@ -17,8 +17,6 @@ namespace UnityEngine {
             set { if (this is Component c && c.gameObject != null) c.gameObject.name = value; else objectName = value; }
         }
 
-        public int GetInstanceID() { return id; }
-
         static bool Alive(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 
         public static implicit operator bool(Object o) { return Alive(o); }
@@ -42,17 +40,13 @@ namespace UnityEngine {
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         // ---- Instantiate ----
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null, false); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, null, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, null, null, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation, true); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, position, rotation, true); }
-        public static Object Instantiate(Object original) { return Clone(original, null, null, null, false); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, null, null, false); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, position, rotation, true); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, position, rotation, true); }
+        // A copy at the original's world position and rotation.
+        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null); }
+        // A copy under the parent, keeping the original's local position, rotation and scale.
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, null); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation); }
 
-        static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldStays) {
+        static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation) {
             if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null) {
@@ -70,9 +64,9 @@ namespace UnityEngine {
                 if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
             }
             Transform t = clone.transform;
-            if (parent != null) t.SetParent(parent, worldStays && position.HasValue);
-            if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
-            else if (parent == null) { t.position = source.transform.position; t.rotation = source.transform.rotation; }
+            if (parent != null) t.SetParent(parent, false);
+            else if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
+            else { t.position = source.transform.position; t.rotation = source.transform.rotation; }
             clone.ActivateTree();
             return map[original];
         }
@@ -158,8 +152,6 @@ namespace UnityEngine {
             else DestroyNow(obj);
         }
 
-        public static void DestroyImmediate(Object obj) { if (Alive(obj)) DestroyNow(obj); }
-
         internal static void DestroyNow(Object obj) {
             if (!Alive(obj)) return;
             if (obj is GameObject go) go.DestroyTree();
@@ -181,7 +173,7 @@ namespace UnityEngine {
 
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 
-        public static Object[] FindObjectsOfType(Type type) {
+        internal static Object[] FindObjectsOfType(Type type) {
             var found = new List<Object>();
             foreach (var go in GameObject.all.ToArray()) {
                 if (!go.activeInHierarchy) continue;
