@@ -3,7 +3,7 @@ using Quantum.Core.Converters;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
-namespace Quantum.Core.Data
+namespace Quantum.Core.Data.Extensions
 {
     public static class DataExtension
     {

@@ -19,8 +19,6 @@ using System;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Quantum.Seed.Modules.Sound;
-using Quantum.Seed.Modules.User;
-using Quantum.Seed.Util;
 
 namespace Quantum.Seed.Facades
 {

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using Mirror;
 using Newtonsoft.Json;
-using Quantum.Core.Handlers.Local;
 
 namespace Quantum.Core.Data.Transient
 {
@@ -16,7 +15,7 @@ namespace Quantum.Core.Data.Transient
     /// Base contract for transient data models: attributes, metadata, relations, snapshots,
     /// multiplayer serialization and save/load hooks.
     /// </summary>
-    public abstract class BaseTransient : ITransient
+    public abstract class BaseTransient : ITransient, ISaveLoadHandler
 {
         /// <summary>
         /// Tracked instances shared across all model types, grouped by concrete type and then by

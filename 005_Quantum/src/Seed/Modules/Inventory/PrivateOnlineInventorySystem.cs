@@ -1,11 +1,8 @@
 using Quantum.Core.Data.Transient;
-using Quantum.Core.Systems;
 
 using Mirror;
 
 using UnityEngine;
-using UnityEngine.Scripting;
-using UnityEngine.Windows;
 
 namespace Quantum.Seed.Modules.Inventory
 {

@@ -3,10 +3,7 @@ using Quantum.Core.Data.Transient;
 using Mirror;
 
 using UnityEngine;
-using Quantum.Core.Systems;
 
-using UnityEngine.Scripting;
-using UnityEngine.Windows;
 
 namespace Quantum.Seed.Modules.Inventory
 {

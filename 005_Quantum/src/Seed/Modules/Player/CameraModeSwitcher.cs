@@ -1,12 +1,6 @@
 using UnityEngine;
 using Mirror;
-using Cinemachine;
-using static Quantum.Ui.UIUtils;
-using Quantum.Complements.Manager;
-using Quantum.Complements.Behaviours;
 using Quantum.Core.Objects;
-using Quantum.Core.Statics;
-using Quantum.Ui.Behaviours;
 using UnityEngine.InputSystem;
 
 

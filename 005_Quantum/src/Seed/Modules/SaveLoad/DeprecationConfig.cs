@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using Quantum.Core.Data;
+using Quantum.Core.Data.Extensions;
 
 namespace Quantum.Seed.Modules.SaveLoad {
     /// <summary>

@@ -147,7 +147,7 @@ namespace Quantum.Seed.Modules.SaveLoad {
                 // The handler type comes from the type and assembly names stored in the file; an
                 // unknown type is logged and skipped rather than stopping the load.
                 ISaveLoadHandler _saveLoadHandler = (ISaveLoadHandler) Transient<TransientFactory>.make(
-                    System.Type.GetType($"{_instanceTypeString},{_instanceAssemblyName}")
+                    System.Type.GetType($"{_instanceTypeString},{_instanceAssemblyName}"), null, false
                 );
                 return _saveLoadHandler;
             } catch (System.Exception _exception) {
@@ -186,7 +186,7 @@ namespace Quantum.Seed.Modules.SaveLoad {
             foreach (KeyValuePair<Type, Dictionary<int, ITransient>> _item in _transientTable) {
                 // A handler is made for every transient type, so each such type must implement
                 // ISaveLoadHandler or the cast throws.
-                ISaveLoadHandler _saveLoadHandler = (ISaveLoadHandler) Transient<TransientFactory>.make(_item.Key);
+                ISaveLoadHandler _saveLoadHandler = (ISaveLoadHandler) Transient<TransientFactory>.make(_item.Key, null, false);
                 if (_saveLoadHandler.skipSaveLoad)
                     continue;
 

@@ -70,9 +70,7 @@ namespace Quantum.Seed.Modules.ServerRequest {
             unityAPIRequest.sendGetWithHeaders(
                 getConsoleEvdeviaHeaders(),
                 url,
-                _onGetGalleries,
-                encodeURLParams: false,
-                encodeURLParamsOnlyValue: true
+                _onGetGalleries
             );
         }
 
@@ -82,9 +80,7 @@ namespace Quantum.Seed.Modules.ServerRequest {
             unityAPIRequest.sendGetWithHeaders(
                 getConsoleEvdeviaHeaders(),
                 url,
-                _onGetGalleries,
-                encodeURLParams: false,
-                encodeURLParamsOnlyValue: true
+                _onGetGalleries
             );
         }
 
@@ -94,9 +90,7 @@ namespace Quantum.Seed.Modules.ServerRequest {
             unityAPIRequest.sendGetWithHeaders(
                 getConsoleEvdeviaHeaders(),
                 url,
-                _onGetGalleries,
-                encodeURLParams: false,
-                encodeURLParamsOnlyValue: true
+                _onGetGalleries
             );
         }
         
@@ -107,8 +101,7 @@ namespace Quantum.Seed.Modules.ServerRequest {
                 getConsoleEvdeviaHeaders(), 
                 url, 
                 dumpFormData, 
-                _onConfirmAdminChoice,
-                encodeURLParams: false
+                _onConfirmAdminChoice
             );
         }
 

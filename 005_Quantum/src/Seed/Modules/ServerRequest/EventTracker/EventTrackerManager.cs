@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using Quantum.Core.Common;
 using Quantum.Core.Data;
-using Quantum.GameData;
 using Quantum.Seed.Facades;
 using Quantum.Libraries.Internal.Rest.UnityRequest;
 using Quantum.Utils;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json.Linq;
 using Quantum.Core.Common;
-using Quantum.Core.Common.Log;
 using Quantum.Core.Converters;
 using Quantum.Libraries.Internal.Rest.UnityRequest;
 using Quantum.Seed.Facades;
@@ -73,7 +72,7 @@ namespace Quantum.Seed.Modules.ServerRequest.Feedback {
                 SavedData     = _gameSavedData?.toBase64()?.toBase64(),
             };
 
-            unityRequest.sendPostWithHeaders(
+            unityRequest.sendPostWithHeaders<JObject>(
                 talroZoHeaderData.getData(),
                 getEndpoint(),
                 _feedbackData.toJson(),
@@ -88,8 +87,7 @@ namespace Quantum.Seed.Modules.ServerRequest.Feedback {
 
                     _feedbackData.Status = EFeedbackStatus.SUCCEED_FEEDBACK_SUBMITTED;
                     _onComplete?.Invoke(_feedbackData);
-                },
-                encodeURLParams: false
+                }
             );
         }
 

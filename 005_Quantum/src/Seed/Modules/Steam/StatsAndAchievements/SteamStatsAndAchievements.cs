@@ -280,7 +280,7 @@ namespace Quantum.Seed.Modules.Steam.StatsAndAchievements
 
             observerNotify();
 
-            if (mappingDataSteamStats == null || !mappingDataSteamStats.isPreventSendToSteam(_eStats))
+            if (mappingDataSteamStats == null || mappingDataSteamStats.isPreventSendToSteam(_eStats))
             {
                 return;
             }
