@@ -33,7 +33,8 @@ namespace UnityEngine {
             }
         }
 
-        public static bool isEditor => false;
+        // A built player; env var UNITY_STANDIN_EDITOR=1 runs it as inside the editor.
+        public static bool isEditor => Environment.GetEnvironmentVariable("UNITY_STANDIN_EDITOR") == "1";
 
         // Sends OnApplicationQuit to the active behaviours; the host program itself keeps running.
         public static void Quit() { StandInHost.Broadcast("OnApplicationQuit"); }

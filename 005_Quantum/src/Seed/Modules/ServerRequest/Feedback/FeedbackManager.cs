@@ -31,6 +31,7 @@ namespace Quantum.Seed.Modules.ServerRequest.Feedback {
 
         public FeedbackManager setRequestData(FeedbackRequestData _requestData){
             requestData = _requestData;
+            unityRequest.setBaseUrl(_requestData.BaseUrl);
             return this;
         }
 
