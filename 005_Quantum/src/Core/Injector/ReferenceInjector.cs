@@ -13,15 +13,14 @@ namespace Quantum.Core.Injector
             _var = _parent.GetComponent<T>();
             if (_var == null)
             {
-                Debug.LogError(_var?.GetType().ToString() + " not found");
+                Debug.LogError(typeof(T) + " not found");
             }
         }
 
         public static void inject<T>(ref T _var, string _identifier, Transform _parent)
         {
-            // Find returns null for an unknown child name, and the GetComponent call then throws
-            // instead of logging.
-            _var = _parent.Find(_identifier).GetComponent<T>();
+            var _target = _parent.Find(_identifier);
+            _var = _target == null ? default : _target.GetComponent<T>();
             if (_var == null)
             {
                 Debug.LogError(_identifier + " identifier not found");
