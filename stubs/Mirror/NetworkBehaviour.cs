@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 namespace Mirror {
-    public enum SyncDirection { ServerToClient, ClientToServer }
+    public enum SyncDirection { ServerToClient }
 
     [AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { public bool requiresAuthority = true; }
     [AttributeUsage(AttributeTargets.Method)] public class ClientRpcAttribute : Attribute { }
@@ -41,7 +41,6 @@ namespace Mirror {
         public SyncDirection syncDirection = SyncDirection.ServerToClient;
 
         public NetworkIdentity netIdentity => GetComponentInParent<NetworkIdentity>(true);
-        public uint netId { get { var id = netIdentity; return id != null ? id.netId : 0; } }
         public bool isServer { get { var id = netIdentity; return id != null && id.isServer; } }
         public bool isClient { get { var id = netIdentity; return id != null && id.isClient; } }
         public bool isLocalPlayer { get { var id = netIdentity; return id != null && id.isLocalPlayer; } }

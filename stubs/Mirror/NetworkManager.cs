@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 namespace Mirror {
-    public enum HeadlessStartOptions { DoNothing, AutoStartServer, AutoStartClient }
+    public enum HeadlessStartOptions { DoNothing }
 
     public class NetworkManager : MonoBehaviour {
         static NetworkManager() { StandInHost.Resetting += () => { singleton = null; startPositions.Clear(); startPositionIndex = 0; }; }

@@ -190,12 +190,11 @@ namespace Mirror {
     }
 
     public static class NetworkClient {
-        static NetworkClient() { StandInHost.Resetting += () => { active = isConnected = false; localPlayer = null; serverAddress = null; }; }
+        static NetworkClient() { StandInHost.Resetting += () => { active = isConnected = false; localPlayer = null; }; }
 
         public static bool active { get; internal set; }        // connecting or connected
         public static bool isConnected { get; internal set; }   // only the host client connects in this process
         public static NetworkIdentity localPlayer { get; internal set; }
-        internal static string serverAddress { get; set; }
 
         public static void Send<T>(T message, int channelId = 0) where T : NetworkMessage {
             if (!isConnected) { Debug.LogError("NetworkClient.Send: not connected to a server"); return; }
@@ -204,7 +203,6 @@ namespace Mirror {
 
         internal static void ConnectHost() {
             active = isConnected = true;
-            serverAddress = "localhost";
             NetworkServer.Connect(true);
             foreach (var identity in NetworkServer.spawned.Values.ToArray()) NetworkServer.ShowToHostClient(identity);
         }
@@ -212,7 +210,6 @@ namespace Mirror {
         // Nothing answers at another address from this process: the attempt stays pending until stopped.
         internal static void Connect(string address) {
             active = true;
-            serverAddress = address;
         }
 
         internal static void Disconnect() {

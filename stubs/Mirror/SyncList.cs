@@ -17,8 +17,6 @@ namespace Mirror {
 
         public void Add(T item) { objects.Add(item); OnAdd?.Invoke(objects.Count - 1); }
 
-        public void Insert(int index, T item) { objects.Insert(index, item); OnInsert?.Invoke(index); }
-
         public void RemoveAt(int index) {
             T old = objects[index];
             objects.RemoveAt(index);

@@ -109,7 +109,7 @@ namespace Steamworks {
             S.Require();
             ulong id = (ulong)steamIDLobby;
             if (id == 0) return false;
-            S.Post(() => new LobbyDataUpdate_t { m_ulSteamIDLobby = id, m_ulSteamIDMember = id, m_bSuccess = (byte)(S.Find(id) != null ? 1 : 0) });
+            S.Post(() => new LobbyDataUpdate_t { m_ulSteamIDLobby = id, m_bSuccess = (byte)(S.Find(id) != null ? 1 : 0) });
             return true;
         }
 
@@ -122,7 +122,7 @@ namespace Steamworks {
             S.Require();
             S.Post(() => {
                 S.statsReceived = true;
-                return new UserStatsReceived_t { m_nGameID = S.AppId, m_eResult = EResult.k_EResultOK, m_steamIDUser = new CSteamID(S.UserId) };
+                return new UserStatsReceived_t { m_nGameID = S.AppId, m_eResult = EResult.k_EResultOK };
             });
             return true;
         }
@@ -187,7 +187,7 @@ namespace Steamworks {
             if (a == null || a.icon == 0) return 0;
             if (a.iconFetched) return a.icon;
             a.iconFetched = true;
-            S.Post(() => new UserAchievementIconFetched_t { m_nGameID = new CGameID(S.AppId), m_rgchAchievementName = pchName, m_bAchieved = a.achieved, m_nIconHandle = a.icon });
+            S.Post(() => new UserAchievementIconFetched_t { m_nGameID = new CGameID(S.AppId), m_nIconHandle = a.icon });
             return 0;
         }
     }

@@ -155,7 +155,7 @@ namespace Steamworks {
         internal static void SetData(Lobby lobby, string key, string value) {
             if (lobby.data.TryGetValue(key, out var old) && old == value) return;
             lobby.data[key] = value;
-            if (IsMember(lobby)) Post(() => new LobbyDataUpdate_t { m_ulSteamIDLobby = lobby.id, m_ulSteamIDMember = lobby.id, m_bSuccess = 1 });
+            if (IsMember(lobby)) Post(() => new LobbyDataUpdate_t { m_ulSteamIDLobby = lobby.id, m_bSuccess = 1 });
         }
 
         internal static void InviteSent(ulong lobbyId, ulong friendId) { sentInvites.Add((lobbyId, friendId)); }

@@ -15,7 +15,6 @@ namespace Steamworks {
     public struct AppId_t {
         public uint m_AppId;
         public AppId_t(uint id) { m_AppId = id; }
-        public static explicit operator uint(AppId_t id) { return id.m_AppId; }
         public override string ToString() { return m_AppId.ToString(); }
     }
 
@@ -38,7 +37,7 @@ namespace Steamworks {
 
     public enum EResult { k_EResultOK = 1, k_EResultFail = 2, k_EResultInvalidParam = 8 }
 
-    public enum ELobbyType { k_ELobbyTypePrivate = 0, k_ELobbyTypeFriendsOnly = 1, k_ELobbyTypePublic = 2, k_ELobbyTypeInvisible = 3 }
+    public enum ELobbyType { k_ELobbyTypeFriendsOnly = 1 }
 
     public enum EChatMemberStateChange {
         k_EChatMemberStateChangeEntered = 0x0001, k_EChatMemberStateChangeLeft = 0x0002, k_EChatMemberStateChangeDisconnected = 0x0004,
@@ -48,14 +47,14 @@ namespace Steamworks {
     public enum EChatRoomEnterResponse { k_EChatRoomEnterResponseSuccess = 1, k_EChatRoomEnterResponseDoesntExist = 2, k_EChatRoomEnterResponseFull = 4 }
 
     public struct LobbyCreated_t { public EResult m_eResult; public ulong m_ulSteamIDLobby; }
-    public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; public uint m_rgfChatPermissions; public bool m_bLocked; public uint m_EChatRoomEnterResponse; }
+    public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; public uint m_EChatRoomEnterResponse; }
     public struct LobbyChatUpdate_t { public ulong m_ulSteamIDLobby; public ulong m_ulSteamIDUserChanged; public ulong m_ulSteamIDMakingChange; public uint m_rgfChatMemberStateChange; }
-    public struct LobbyDataUpdate_t { public ulong m_ulSteamIDLobby; public ulong m_ulSteamIDMember; public byte m_bSuccess; }
+    public struct LobbyDataUpdate_t { public ulong m_ulSteamIDLobby; public byte m_bSuccess; }
     public struct LobbyInvite_t { public ulong m_ulSteamIDUser; public ulong m_ulSteamIDLobby; public ulong m_ulGameID; }
-    public struct LobbyMatchList_t { public uint m_nLobbiesMatching; }
+    public struct LobbyMatchList_t { }
     public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; public CSteamID m_steamIDFriend; }
-    public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; public CSteamID m_steamIDUser; }
+    public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; }
     public struct UserStatsStored_t { public ulong m_nGameID; public EResult m_eResult; }
-    public struct UserAchievementStored_t { public ulong m_nGameID; public bool m_bGroupAchievement; public string m_rgchAchievementName; public uint m_nCurProgress; public uint m_nMaxProgress; }
-    public struct UserAchievementIconFetched_t { public CGameID m_nGameID; public string m_rgchAchievementName; public bool m_bAchieved; public int m_nIconHandle; }
+    public struct UserAchievementStored_t { public ulong m_nGameID; public string m_rgchAchievementName; public uint m_nCurProgress; public uint m_nMaxProgress; }
+    public struct UserAchievementIconFetched_t { public CGameID m_nGameID; public int m_nIconHandle; }
 }

@@ -12,16 +12,6 @@ namespace UnityEngine {
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Assets");
         public static string streamingAssetsPath => dataPath + "/StreamingAssets";
 
-        // UNITY_PERSISTENT_DATA_PATH if set, else a folder for the product under the temp folder.
-        public static string persistentDataPath {
-            get {
-                string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-                if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "unity-standin", productName);
-                Directory.CreateDirectory(path);
-                return path;
-            }
-        }
-
         // The running program's product name and version, as the player settings give them to a built game.
         public static string productName => Entry.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? Entry.GetName().Name;
 
@@ -35,9 +25,6 @@ namespace UnityEngine {
 
         // A built player; env var UNITY_STANDIN_EDITOR=1 runs it as inside the editor.
         public static bool isEditor => Environment.GetEnvironmentVariable("UNITY_STANDIN_EDITOR") == "1";
-
-        // Sends OnApplicationQuit to the active behaviours; the host program itself keeps running.
-        public static void Quit() { StandInHost.Broadcast("OnApplicationQuit"); }
     }
 
     // Kept in memory for the life of the program (StandInHost.Reset clears it).
@@ -49,7 +36,7 @@ namespace UnityEngine {
         public static void DeleteAll() { floats.Clear(); }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor {
         public static CursorLockMode lockState { get; set; } = CursorLockMode.None;
@@ -58,7 +45,7 @@ namespace UnityEngine {
 
     public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
 
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum DeviceType { Desktop }
 
     public enum GraphicsDeviceType { Null = 4 }
 

@@ -11,12 +11,6 @@ namespace UnityEngine {
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.time + time; }
-        public override bool keepWaiting => Time.time + 1e-4f < until;
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }

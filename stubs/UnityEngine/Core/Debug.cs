@@ -1,14 +1,8 @@
-// Stand-in for Unity's UnityEngine.Debug, UnityException and Time (not the real engine): log lines with their level on the console; time kept by the stand-in frame loop.
+// Stand-in for Unity's UnityEngine.Debug and Time (not the real engine): log lines with their level on the console; time kept by the stand-in frame loop.
 using System;
 using System.Linq;
 
 namespace UnityEngine {
-    public class UnityException : Exception {
-        public UnityException() { }
-        public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception innerException) : base(message, innerException) { }
-    }
-
     public static class Debug {
         // A development build: the program was compiled without optimisation (a Debug configuration).
         public static bool isDebugBuild =>

@@ -14,16 +14,11 @@ namespace UnityEngine {
 
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public GameObject gameObject => this;
         public Transform transform => transformValue;
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => !destroyed && activeSelfValue && (transformValue.parent == null || transformValue.parent.gameObject.activeInHierarchy);
 
         public GameObject() : this("New Game Object") { }
-
-        public GameObject(string name, params Type[] components) : this(name) {
-            foreach (var type in components) AddComponent(type);
-        }
 
         public GameObject(string name) {
             this.name = name;

@@ -9,9 +9,6 @@ namespace Unity.Mathematics {
         [System.Runtime.Serialization.DataMember] public bool y;
         [System.Runtime.Serialization.DataMember] public bool z;
 
-        public bool3(bool x, bool y, bool z) { this.x = x; this.y = y; this.z = z; }
-        public bool3(bool v) : this(v, v, v) { }
-
         public bool Equals(bool3 o) { return x == o.x && y == o.y && z == o.z; }
         public override bool Equals(object obj) { return obj is bool3 b && Equals(b); }
         public override int GetHashCode() { return HashCode.Combine(x, y, z); }

@@ -19,8 +19,6 @@ namespace UnityEngine {
 
         static bool Alive(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 
-        public static implicit operator bool(Object o) { return Alive(o); }
-
         public static bool operator ==(Object a, Object b) {
             if (ReferenceEquals(a, b)) return true;
             if (ReferenceEquals(a, null)) return !Alive(b);

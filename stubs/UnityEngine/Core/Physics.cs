@@ -17,7 +17,6 @@ namespace UnityEngine {
         public Vector3 point { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider?.transform;
     }
 
     [Serializable]
@@ -46,7 +45,6 @@ namespace UnityEngine {
 
     public class Collision {
         public Collider collider { get; }
-        public GameObject gameObject => collider.gameObject;
 
         public Collision(Collider collider) { this.collider = collider; }
     }

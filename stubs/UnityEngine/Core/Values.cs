@@ -9,8 +9,6 @@ namespace UnityEngine {
         [DataMember] public float g;
         [DataMember] public float b;
         [DataMember] public float a;
-
-        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
     }
 
     [Serializable, DataContract]
@@ -19,8 +17,6 @@ namespace UnityEngine {
         [DataMember] public float y;
         [DataMember] public float width;
         [DataMember] public float height;
-
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
     }
 
     public static class Mathf {

@@ -14,7 +14,7 @@ namespace UnityEngine.EventSystems {
 
     public class PointerEventData { }
 
-    // Host side: what the event system does when the pointer moves over UI. Enter and exit reach the
+    // Host side: what the event system does when the pointer moves over UI. Enter reaches the
     // active, enabled handlers on the target and its parents; a click reaches the nearest Button up the
     // hierarchy and runs its onClick only while it is interactable.
     public static class StandInPointer {
@@ -23,13 +23,6 @@ namespace UnityEngine.EventSystems {
             for (Transform t = target.transform; t != null; t = t.parent)
                 foreach (var handler in t.GetComponents<IPointerEnterHandler>())
                     if (Live(handler)) handler.OnPointerEnter(data);
-        }
-
-        public static void Exit(GameObject target) {
-            var data = new PointerEventData();
-            for (Transform t = target.transform; t != null; t = t.parent)
-                foreach (var handler in t.GetComponents<IPointerExitHandler>())
-                    if (Live(handler)) handler.OnPointerExit(data);
         }
 
         // Returns whether a button took the click.

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem.Utilities {
     public struct ReadOnlyArray<TValue> : IReadOnlyList<TValue> {
@@ -29,8 +28,6 @@ namespace UnityEngine.InputSystem {
     public class InputActionAsset : ScriptableObject, IInputActionCollection2 {
         internal static readonly List<WeakReference<InputActionAsset>> live = new List<WeakReference<InputActionAsset>>();
         InputActionMap[] maps = Array.Empty<InputActionMap>();
-
-        public ReadOnlyArray<InputActionMap> actionMaps => new ReadOnlyArray<InputActionMap>(maps);
 
         // { "name": "X", "maps": [ { "name": "Player", "actions": [ { "name": "Move", "type": "Value" }, ... ] }, ... ] }
         // An action's type is Value (the default), Button or PassThrough.
@@ -66,7 +63,6 @@ namespace UnityEngine.InputSystem {
         }
 
         public string name { get; }
-        public ReadOnlyArray<InputAction> actions => new ReadOnlyArray<InputAction>(actionArray);
 
         public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false) {
             InputAction action = actionArray.FirstOrDefault(a => string.Equals(a.name, actionNameOrId, StringComparison.OrdinalIgnoreCase));
@@ -221,9 +217,6 @@ namespace UnityEngine.InputSystem {
         readonly object value;
 
         InputValue(object value) { this.value = value; }
-
-        // Host side: the value a device sends.
-        public static InputValue StandInCreate<TValue>(TValue value) where TValue : struct { return new InputValue(value); }
 
         public TValue Get<TValue>() where TValue : struct { return InputAction.Convert<TValue>(value, this); }
 

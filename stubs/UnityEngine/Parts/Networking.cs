@@ -104,7 +104,6 @@ namespace UnityEngine.Networking {
         public Result result { get; private set; } = Result.InProgress;
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get; private set; }
 
         public static UnityWebRequest Get(string uri) {
             return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
@@ -222,7 +221,6 @@ namespace UnityEngine.Networking {
                 result = response.code >= 400 ? Result.ProtocolError : Result.Success;
                 error = response.code >= 400 ? response.statusLine : null;
             }
-            isDone = true;
             operation.progress = 1f;
             operation.isDone = true;
         }
