@@ -77,6 +77,8 @@ namespace Quantum.Tests
             Assert.Same(bob, Hero.find(2));
             Assert.Same(bob, Hero.first(new JObject { ["name"] = "Bob" }));
             Assert.Equal(new[] { 1, 2 }, Hero.filter(new JObject { ["hp"] = 10 }).Keys.OrderBy(_id => _id));
+            Assert.Same(bob, Hero.first(new JObject { ["name"] = "Bob", ["hp"] = 10 }));
+            Assert.Equal(new[] { 1 }, Hero.filter(new JObject { ["name"] = "Ann", ["hp"] = 10 }).Keys);
 
             Assert.Same(bob, Hero.updateOrCreate(new JObject { ["name"] = "Bob" }, new JObject { ["hp"] = 3 }));
             Assert.Equal(3, bob.getAttribute<int>("hp"));
@@ -109,11 +111,16 @@ namespace Quantum.Tests
         {
             Hero hero = Hero.make(new JObject { ["hp"] = 10 });
             hero.setMetadata("level", 4);
+            GameObject hoe = new GameObject("Hoe");
+            hero.setAttribute("tool", hoe);
             hero.snapshot("start");
             hero.setAttribute("hp", 1);
 
             Assert.True(hero.restoreSnapshot("start"));
             Assert.False(hero.restoreSnapshot("missing"));
+            hero.setAttribute("tool", new GameObject("Spade"));
+            Assert.True(hero.restoreSnapshot("start"));
+            Assert.Same(hoe, hero.getAttribute<GameObject>("tool"));
             Assert.Equal((10, 4, true), (hero.getAttribute<int>("hp"), hero.getMetadata<int>("level"), hero.isInstanceTracked()));
             Assert.Same(hero, Hero.find(1));
 
@@ -147,10 +154,13 @@ namespace Quantum.Tests
             Assert.Null(tom.getMetadata<int?>("hero_id"));
             Assert.Equal(new ITransient[] { rex }, hero.getListRelation("pets"));
 
-            hero.destroy();
+            hero.destroy(true);
             Assert.Null(Hero.find(1));
             Assert.Equal(new[] { 2, 3 }, Pet.getInstances().Keys.OrderBy(_id => _id));
-            Assert.NotNull(Hero.find(2));
+            ITransient owner = Hero.find(2);
+            Assert.NotNull(owner);
+            owner.destroy(false);
+            Assert.Equal((null, null, kit), (Hero.find(2), owner.getRelation("pet"), Pet.find(3)));
         }
 
         [Fact]

@@ -65,7 +65,9 @@ namespace Quantum.Tests
         public void SaveThenLoadRestoresTransientsFromASaltedFile()
         {
             ITransient hero = SaveLoadHero.make(new JObject { ["name"] = "Ann", ["hp"] = 5 });
+            hero.setMetadata("guild", "Oak");
             SeedFacade.SaveLoad.save(Slot);
+            Assert.Equal("Oak", hero.getMetadata<string>("guild"));
 
             string path = config.getSaveFilePath(Slot);
             Assert.StartsWith(home, path);

@@ -477,10 +477,10 @@ namespace Quantum.Core.Data.Transient
 
             ITransient transient = snapshots[_snapshotKey];
             // Restoring merges rather than replaces: keys added after the snapshot stay. The id
-            // comes back from the snapshot and is not forced. The engine object map is taken over
-            // as the snapshot's own dictionary instance.
+            // comes back from the snapshot and is not forced. The engine object map is copied, so
+            // later changes do not write into the snapshot.
             setAttributes(transient.getAttributes());
-            setAttributes(transient.getUnityObjectAttributes());
+            setAttributes(new Dictionary<string, Object>(transient.getUnityObjectAttributes()));
 
             return true;
         }
@@ -616,8 +616,9 @@ namespace Quantum.Core.Data.Transient
         /** Also, removes relations of type ITransient and ListRelation */
         public override void destroy(bool _destroyRelations = false)
         {
-            // Related records are destroyed whether or not _destroyRelations is set. The flag is
-            // only passed down to them.
+            // Related records are destroyed only when _destroyRelations is set, and the flag is
+            // passed down to them.
+            if (_destroyRelations)
             foreach (KeyValuePair<string, List<ITransient>> relation in relations)
             {
                 foreach (ITransient transient in relation.Value)
@@ -634,9 +635,8 @@ namespace Quantum.Core.Data.Transient
 
         public override JObject toJson()
         {
-            // The live attribute object is returned and changed, not a copy, so this record's own
-            // metadata is overwritten with the generated metadata.
-            JObject jsonFormatToSaveLoad = getAttributes();
+            // A copy of the attributes is returned, so this record's own metadata is left as it was.
+            JObject jsonFormatToSaveLoad = (JObject)getAttributes().DeepClone();
             jsonFormatToSaveLoad[MetadataKey] = generateAllMetadata();
 
             if (saveRelations)
@@ -1017,8 +1017,8 @@ namespace Quantum.Core.Data.Transient
                 return null;
             }
 
-            // `first` and `filter` match only on the last key in _attributes that the instance
-            // has. Earlier keys do not count, and an empty filter matches nothing.
+            // `first` and `filter` match only when every key in _attributes matches; an empty
+            // filter matches nothing.
             ITransient firstInstance = dictInstances.Values.FirstOrDefault(_instance =>
             {
                 if (_attributes == null) return true;
@@ -1026,12 +1026,10 @@ namespace Quantum.Core.Data.Transient
                 bool isAttributeMatched = false;
                 foreach (var (key, value) in _attributes)
                 {
-                    if (_instance.hasAttribute(key))
-                    {
-                        // Comparison goes through getAttribute<JToken>, which stores null under a
-                        // missing key. The hasAttribute check above prevents that.
-                        isAttributeMatched = JToken.DeepEquals(_instance.getAttribute<JToken>(key), value);
-                    }
+                    // Comparison goes through getAttribute<JToken>, which stores null under a
+                    // missing key. The hasAttribute check prevents that.
+                    isAttributeMatched = _instance.hasAttribute(key) && JToken.DeepEquals(_instance.getAttribute<JToken>(key), value);
+                    if (!isAttributeMatched) break;
                 }
 
                 return isAttributeMatched;
@@ -1083,10 +1081,8 @@ namespace Quantum.Core.Data.Transient
                 bool isAttributeMatched = false;
                 foreach (var (key, value) in _attributes)
                 {
-                    if (_instance.Value.hasAttribute(key))
-                    {
-                        isAttributeMatched = JToken.DeepEquals(_instance.Value.getAttribute<JToken>(key), value);
-                    }
+                    isAttributeMatched = _instance.Value.hasAttribute(key) && JToken.DeepEquals(_instance.Value.getAttribute<JToken>(key), value);
+                    if (!isAttributeMatched) break;
                 }
 
                 return isAttributeMatched;
