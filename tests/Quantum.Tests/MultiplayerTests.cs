@@ -127,6 +127,7 @@ namespace Quantum.Tests
             Assert.False(NetworkServer.active);
             Assert.True(NetworkClient.active);
             Assert.Equal(Friend.ToString(), network.networkAddress);
+            Assert.Same(network.GetComponent<FizzySteamworks>(), Transport.active);
             Assert.True(network.isClient() && !network.isHostOrSinglePlayer());
 
             network.stopClient();
@@ -429,6 +430,8 @@ namespace Quantum.Tests
             SeedFacade.Session.start();
             SeedFacade.Session.start();
             Assert.Equal(1, PlayerSession.count());
+            SeedFacade.Session.getPlayerSession().setAttribute("starting_session", "2026-01-02 03:04:05");
+            Assert.Equal("2026-01-02 03:04:05", (string)manager.getCompleteUserData()["starting_session"]);
             Assert.Equal(SystemInfo.processorCount, (int)PlayerDeviceInfo.make().getAttributes()["processor"]["count"]);
 
             manager.unload();

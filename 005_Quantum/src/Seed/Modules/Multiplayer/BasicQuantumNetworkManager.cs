@@ -92,12 +92,13 @@ namespace Quantum.Seed.Modules.Multiplayer
         }
 
         /// <summary>
-        /// Stops any running host first so the client start does not run alongside a local server.
-        /// The transport type argument is not used; switch transports beforehand.
+        /// Stops any running host first so the client start does not run alongside a local server,
+        /// then switches to the given transport.
         /// </summary>
         public virtual void connectToOnlineHostAsClient(Type _transportType, string _serverAddress)
         {
             stopHost();
+            switchTransport(_transportType);
             networkAddress = _serverAddress;
 
             startClient();

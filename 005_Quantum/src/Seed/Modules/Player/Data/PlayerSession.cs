@@ -13,17 +13,17 @@ namespace Quantum.Seed.Modules.Player.Data {
 
         private JObject getDefaultAttributes() {
             return new JObject {
-                { "starting_session", getStartingSession() },
-                { "starting_session_utc", getStartingSessionUtc() },
+                { "starting_session", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") },
+                { "starting_session_utc", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") },
             };
         }
 
         public string getStartingSession() {
-            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            return getAttribute<string>("starting_session");
         }
 
         public string getStartingSessionUtc() {
-            return DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
+            return getAttribute<string>("starting_session_utc");
         }
 
     }
