@@ -235,7 +235,15 @@ namespace Quantum.Tests
         [Fact]
         public void CloneStrategyShowsCopiesAndDropsWithTheRotationTurnedOnScreen()
         {
-            var (hands, crate) = Scene<CloneObjectStrategy>();
+            var (hands, crate) = Scene<CloneObjectStrategy>((item, _) =>
+            {
+                // The scene sets the clone container: the model, now after a decal child.
+                Transform model = item.transform.GetChild(0);
+                Child(item.transform, "decal");
+                model.SetParent(null, false);
+                model.SetParent(item.transform, false);
+                StandInHost.SetField(item.GetComponent<GameplayCrate>(), "itemCloneContainer", model.gameObject);
+            });
             Quaternion before = crate.transform.rotation;
 
             Click(960, 540);

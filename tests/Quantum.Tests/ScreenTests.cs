@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Quantum.Core.View;
+using Quantum.Seed.Modules.Language;
 using Quantum.Seed.Modules.LoadingScreen;
 using Quantum.Seed.Modules.LoadingScreen.Data;
 using Quantum.Seed.Modules.MainMenu;
@@ -222,6 +223,7 @@ namespace Quantum.Tests
             video.clip = VideoClip.StandInCreate("Intro", 6);
             var cover = Part<CanvasGroup>("Cover", go);
             var skipButton = Part<Button>("Skip", go);
+            var skipLabel = Part<TextMeshProUGUI>("Label", skipButton.gameObject);
             var intro = Add<ScreenIntro>(go, "videoPlayer", video, "videoCover_cg", cover, "skip_btn", skipButton);
             intro.setTimeSkipAppear(2);
             bool done = false;
@@ -233,6 +235,7 @@ namespace Quantum.Tests
             Assert.False(skipButton.gameObject.activeSelf);
             StandInHost.RunSeconds(0.2f);
             Assert.True(skipButton.gameObject.activeSelf);
+            Assert.Equal("Skip".translate(), skipLabel.text);
 
             if (skip) Assert.True(StandInPointer.Click(skipButton.gameObject));
             StandInHost.RunSeconds(0.5f);
@@ -292,6 +295,7 @@ namespace Quantum.Tests
             PlayerPrefs.SetFloat(VolumesKey.MasterVolume, 0.5f);
             PlayerPrefs.SetFloat(VolumesKey.SFXVolume, 0.5f);
             Assert.Equal(0.25f, VolumeUtil.getVolume(VolumesKey.SFXVolume), 3);
+            Assert.Equal(0.4f, VolumeUtil.getVolume(VolumesKey.AmbientVolume), 3); // unstored: VolumeData's ambient default 0.8
         }
     }
 }

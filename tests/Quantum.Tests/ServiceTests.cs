@@ -196,7 +196,7 @@ namespace Quantum.Tests
         public void UploadListConfirmAndRemove()
         {
             var gallery = CommonServerRequest.getInstance();
-            string identifier = Guid.NewGuid().ToString("N");
+            string identifier = Guid.NewGuid().ToString("N") + "+bay & reef";
             var texture = new Texture2D(2, 1, TextureFormat.RGBA32, false, false);
             texture.LoadRawTextureData(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
             int pond = (int)Call(cb => gallery.sendGallery(identifier, "Pond", texture, cb)).Item1["data"]["id"];

@@ -28,6 +28,7 @@ namespace Quantum.Seed.Modules.FSandbox {
         void server_setPickedUp(bool _status);
         bool isPickedUp();
         NetworkIdentity getOwner();
+        GameObject getItemCloneContainer();
 
         /// <summary>
         /// Pickup and drop behaviour can be replaced at runtime through this strategy.

@@ -129,6 +129,10 @@ namespace Quantum.Seed.Modules.FSandbox {
             return owner;
         }
 
+        public virtual GameObject getItemCloneContainer() {
+            return itemCloneContainer;
+        }
+
 
         public virtual void setInteractionStrategy(ISandboxItemInteractionStrategy _interactionStrategy) {
             interactionStrategy = _interactionStrategy;

@@ -64,7 +64,7 @@ namespace Quantum.Seed.Modules.ServerRequest {
         public void getPublicGalleries(string _identifier, int _limitData, Action<JObject, UnityWebRequest> _onGetGalleries){
             string url = APIEndpoint.GetGallery
                 .Replace("{GROUP}", APIEndpoint.GalleryGroup)
-                .Replace("{IDENTIFIER}", _identifier)
+                .Replace("{IDENTIFIER}", Uri.EscapeDataString(_identifier))
                 .Replace("{LIMIT}", _limitData.ToString());
 
             unityAPIRequest.sendGetWithHeaders(

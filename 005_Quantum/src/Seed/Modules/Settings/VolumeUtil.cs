@@ -17,9 +17,12 @@ namespace Quantum.Seed.Modules.Settings {
         public static float getVolume(string _key){
             ensurePersistentExists();
 
-            float defaultValue = volumePersistent.hasAttribute(_key)
-                               ? volumePersistent.getAttribute<float>(_key)
-                               : 1f;
+            float defaultValue = _key switch {
+                VolumesKey.BGMVolume     => volumePersistent.getDefaultVolumeBGM(),
+                VolumesKey.SFXVolume     => volumePersistent.getDefaultVolumeSfx(),
+                VolumesKey.AmbientVolume => volumePersistent.getDefaultVolumeAmbient(),
+                _                        => 1f
+            };
             return getMasterVolume() * PlayerPrefs.GetFloat(_key, defaultValue);
         }
 

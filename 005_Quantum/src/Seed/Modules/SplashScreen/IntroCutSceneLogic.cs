@@ -56,6 +56,7 @@ namespace Quantum.Seed.Modules.SplashScreen
             // Skipping is offered only after skipButtonAppearInSeconds, 5 by default.
             LeanTween.delayedCall(skipButtonAppearInSeconds, () => {
                 skip_btn.gameObject.SetActive(true);
+                refreshTranslatedTexts();
             });
             updateVolume();
             videoPlayer.Play();

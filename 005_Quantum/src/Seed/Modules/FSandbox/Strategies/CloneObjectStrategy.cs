@@ -94,8 +94,7 @@ namespace Quantum.Seed.Modules.FSandbox.Strategies {
 
         protected virtual GameObject createClone(ISandboxItem _sandboxItem, Transform _parent = null) {
             var _itemToClone = getItemCloneContainer(_sandboxItem);
-            // Only the item's first child is copied, so every item needs at least one child, or
-            // GetChild throws.
+            // The item's own clone container is copied, so every item needs one.
             var _cloneItem = _parent == null ? Object.Instantiate(_itemToClone) : Object.Instantiate(_itemToClone, _parent);
             var _cloneTransform = _cloneItem.transform;
             var _itemTransform = _sandboxItem.getTransform();
@@ -108,7 +107,7 @@ namespace Quantum.Seed.Modules.FSandbox.Strategies {
         }
 
         protected virtual GameObject getItemCloneContainer(ISandboxItem _sandboxItem) {
-            return _sandboxItem.getTransform().GetChild(0).gameObject;
+            return _sandboxItem.getItemCloneContainer();
         }
 
         /// <summary>
