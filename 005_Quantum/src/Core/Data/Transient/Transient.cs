@@ -619,11 +619,13 @@ namespace Quantum.Core.Data.Transient
             // Related records are destroyed only when _destroyRelations is set, and the flag is
             // passed down to them.
             if (_destroyRelations)
-            foreach (KeyValuePair<string, List<ITransient>> relation in relations)
             {
-                foreach (ITransient transient in relation.Value)
+                foreach (KeyValuePair<string, List<ITransient>> relation in relations)
                 {
-                    transient.destroy(_destroyRelations);
+                    foreach (ITransient transient in relation.Value)
+                    {
+                        transient.destroy(_destroyRelations);
+                    }
                 }
             }
 
