@@ -88,8 +88,8 @@ namespace Quantum.Server.Entities
 				changeSet.PeriodsStopTiming
 			)
 		{
-			// The person and paired client IDs of the incoming change set are not copied here;
-			// only the collections and this session ID are.
+			// The person and paired client IDs of the incoming change set are carried over too.
+			base.CopyTracePropertiesFrom( changeSet );
 			_ClientSessionId = clientSessionId ?? Guid.Empty;
 		}
 

@@ -88,8 +88,8 @@ namespace Quantum.Server.Entities
 				changeSet.PeriodsStopTiming
 			)
 		{
-			// The incoming change set's PersonId is not passed through this constructor; only the
-			// collections and the paired client ID are carried over.
+			// The incoming change set's PersonId is carried over with the collections.
+			base.CopyTracePropertiesFrom( changeSet );
 			_PairedClientId = pairedClientId ?? Guid.Empty;
 		}
 

@@ -20,12 +20,10 @@ namespace ChangeSetExample
 			};
 			var tChangeSet = new ChangeSet( createOrUpdateItems: tItems, deletePeople: new[] { Guid.NewGuid() } );
 
-			// The wrapping constructors carry only the collections and their own ID; the person ID travels by copy.
+			// The wrapping constructors carry the collections, the wrapped set's IDs and their own ID.
 			var tPerson  = new PersonInitiatedChangeSet( tChangeSet, Guid.NewGuid() );
 			var tPaired  = new PairedClientInitiatedChangeSet( tPerson, Guid.NewGuid() );
-			tPaired.CopyTracePropertiesFrom( tPerson );
 			var tSession = new ClientSessionInitiatedChangeSet( tPaired, Guid.NewGuid() );
-			tSession.CopyTracePropertiesFrom( tPaired );
 
 			var tCopy = new ClientSessionInitiatedChangeSet( createOrUpdateItems: tItems, deletePeople: tChangeSet.DeletePeople );
 			Console.WriteLine( $"Copy equals session before copying ids: {tCopy.Equals( tSession )}" );

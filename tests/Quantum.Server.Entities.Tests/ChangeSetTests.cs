@@ -47,10 +47,10 @@ namespace Quantum.Server.Entities.Tests
 				Assert.Same( tStop, tSet.PeriodsStopTiming );
 				Assert.Empty( tSet.DeletePeople );
 			}
-			// Wrapping carries only the collections and the wrapper's own ID.
+			// Wrapping carries the collections, the wrapped set's IDs and the wrapper's own ID.
 			var tSession = (ClientSessionInitiatedChangeSet)tWraps[ 4 ];
-			Assert.Equal( (Guid.Empty, Guid.Empty, C), (tSession.PersonId, tSession.PairedClientId, tSession.ClientSessionId) );
-			Assert.Equal( (Guid.Empty, B), (tPaired.PersonId, tPaired.PairedClientId) );
+			Assert.Equal( (A, B, C), (tSession.PersonId, tSession.PairedClientId, tSession.ClientSessionId) );
+			Assert.Equal( (A, B), (tPaired.PersonId, tPaired.PairedClientId) );
 			Assert.Equal( C, ( (ApiInitiatedChangeSet)tWraps[ 0 ] ).ApiAccessGrantId );
 			Assert.Equal( Guid.Empty, ( (PluginInitiatedChangeSet)tWraps[ 1 ] ).PluginId );
 		}
