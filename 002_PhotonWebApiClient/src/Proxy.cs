@@ -41,10 +41,12 @@ namespace Photon.Web.Api.Client
         }
 
         /// <summary>
-        /// Built on first use; after Dispose, a later call builds a new client.
+        /// Built on first use, once even when parts of several types ask at the same time; after
+        /// Dispose, a later call builds a new client.
         /// </summary>
         private HttpClient GetHttpClient()
         {
+            lock (LoadedProxyParts)
             if (HttpClient == null)
             {
                 HttpClient = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.Deflate | DecompressionMethods.GZip }, true)
