@@ -104,6 +104,12 @@ namespace Quantum.Tests
             hero.removeAttributeListener("alive", Listener);
             hero.setAttribute("alive", false);
             Assert.Single(seen);
+
+            // A first assignment has no previous value: it reads as the default.
+            int? previousHp = -1;
+            hero.addAttributeListener("hp", _event => previousHp = _event.getPrevValue<int?>());
+            hero.setAttribute("hp", 3);
+            Assert.Null(previousHp);
         }
 
         [Fact]
@@ -244,7 +250,7 @@ namespace Quantum.Tests
         [Fact]
         public async Task TsvLoaderConvertsValuesAndReportsAMissingFile()
         {
-            string path = Write("values.tsv", "name\tcount\tratio\tflag\tnote\r\nKoi\t1,000\t0.5\ttrue\tnull\r\nTRUE\t-3\t\tfalse\tx\ny");
+            string path = Write("values.tsv", "name\tcount\tratio\tflag\tnote\r\nKoi\t1,000\t0.5\ttrue\tnull\r\nTRUE\t-3\t\tfalse\tx\ny\r\n");
             JArray rows = new JArray();
             int completed = 0;
             new TsvLoader().toJArray(path, ref rows, () => completed++, null);
@@ -256,6 +262,7 @@ namespace Quantum.Tests
             new TsvLoader().toArrayList(path, ref lines, () => completed++, null, false, true);
             Assert.Equal(new[] { "Koi", "1,000", "0.5", "true", "null", "kept" }, lines[0].ToArray().Select(_cell => _cell.ToString()));
             Assert.Equal(new[] { "TRUE", "-3", "", "false", "x\ny" }, lines[1].ToArray().Select(_cell => _cell.ToString()));
+            Assert.Equal(2, lines.Count);
             Assert.Equal(2, completed);
 
             string missing = Path.Combine(folder, "missing.tsv");

@@ -130,6 +130,7 @@ namespace Quantum.Tests
             Assert.Same(axe, a.update(axe, false));
             Assert.Null(a.update(Item(2), false));
             a.cmdTransfer(axe, b.netIdentity, true);
+            a.cmdTransfer(axe, b.netIdentity, true); // no longer in a: nothing moves
             Assert.False(a.remove(axe, true, true));
             b.cmdRemoveItem(axe, true, false);
 
@@ -151,6 +152,7 @@ namespace Quantum.Tests
             own.cmdAddItem(bow, false);
             ITransient stored = own.update(bow, true);
             own.cmdTransfer(stored, shared.netIdentity, true);
+            own.cmdTransfer(stored, shared.netIdentity, true); // no longer held: nothing moves
             shared.cmdRemoveItem(GameplayItem.find(10), true, false);
 
             Assert.NotSame(bow, stored);
@@ -461,6 +463,17 @@ namespace Quantum.Tests
             go.SetActive(true);
 
             Assert.Equal((canvas, preset, body), (panel.canvas, panel.title, panel.body));
+
+            // A destroyed preset reads as unset: the child is injected instead.
+            var copy = new GameObject("copy");
+            copy.SetActive(false);
+            var other = copy.AddComponent<GameplayPanel>();
+            var title = Child(copy.transform, "Title").gameObject.AddComponent<Camera>();
+            var stale = new GameObject("stale").AddComponent<Camera>();
+            UnityEngine.Object.Destroy(stale);
+            StandInHost.SetField(other, "title", stale);
+            copy.SetActive(true);
+            Assert.Same(title, other.title);
             string logs = Logs(panel.injectMissing);
             Assert.Contains("[Error] Nowhere identifier not found", logs);
             Assert.Contains("[Error] UnityEngine.Camera not found", logs);

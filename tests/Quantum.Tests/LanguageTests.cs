@@ -57,6 +57,7 @@ namespace Quantum.Tests
         public void TranslateExpandsTokensAndFallsBackToTheKey()
         {
             Lang lang = SeedFacade.Lang;
+            lang.setActiveLanguage("Test");
             Assert.Equal("Hold\n<b>Esc</b>", "Hold{ENTER}{BOLD}Esc{ENDBOLD}".translate());
 
             string file = Path.Combine(Path.GetTempPath(), $"lang-{System.Guid.NewGuid():N}.tsv");
@@ -72,6 +73,24 @@ namespace Quantum.Tests
             Assert.Equal("Blank", "Blank".translate());
             Assert.Equal("A B", "A{EMPTY} B".translate());
             Assert.Equal("", ((string)null).translate());
+        }
+
+        [Fact]
+        public void ListedNamesAreTrimmedAndAFileThatFailsStillCompletesTheLoad()
+        {
+            Lang lang = SeedFacade.Lang;
+            string list = Path.Combine(Path.GetTempPath(), $"langs-{System.Guid.NewGuid():N}.txt");
+            File.WriteAllText(list, "English; Indonesian ;Klingon\n");
+            bool done = false;
+            lang.loadLanguage(list, () => done = true, true);
+            File.Delete(list);
+
+            Assert.True(done);
+            Assert.Equal(new[] { "English", "Indonesian", "Klingon" }, lang.getLanguages());
+            lang.setActiveLanguage("Indonesian");
+            Assert.Equal("Memuat", "Loading".translate());
+            lang.setActiveLanguage("Klingon");
+            Assert.Equal("Loading", "Loading".translate());
         }
     }
 }

@@ -110,6 +110,12 @@ namespace Quantum.Tests
             MirrorStandIn.DisconnectClient(friend);
             Assert.Equal("left with player True", events.Last());
             Assert.Single(NetworkServer.spawned);
+
+            // Hosting again starts from the new host player alone.
+            network.stopHost();
+            network.startHost();
+            Assert.True(network.isSinglePlayer());
+            Assert.Single(network.server_getPlayers());
         }
 
         [Fact]
@@ -292,6 +298,14 @@ namespace Quantum.Tests
             StandInHost.RunFrames(2);
 
             Assert.Equal(new[] { "exit", "created k_EResultFail" }, events);
+            Assert.False(lobby.isJoinedLobby());
+            Assert.True(network.isSinglePlayer());
+
+            // A full lobby is not entered, and nothing connects to it.
+            ulong full = SteamStandIn.FriendCreatesLobby(Friend, maxMembers: 1);
+            lobby.joinLobby(full);
+            StandInHost.RunFrames(2);
+            Assert.Equal(new[] { "exit", "created k_EResultFail", "exit" }, events);
             Assert.False(lobby.isJoinedLobby());
             Assert.True(network.isSinglePlayer());
         }

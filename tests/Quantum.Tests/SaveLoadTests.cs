@@ -100,6 +100,9 @@ namespace Quantum.Tests
 
             system.save(Slot);
             Assert.True(system.isSaveDataExists(Slot));
+            // A torn file in the slot is simply overwritten.
+            File.WriteAllText(config.getSaveFilePath(Slot), "torn");
+            system.save(Slot);
             Assert.False(system.isSaveDataDeprecated(Slot));
             system.addDeprecationConfig(new SaveLoadOldSaves());
             Assert.True(system.isSaveDataDeprecated(Slot));

@@ -295,6 +295,7 @@ namespace Quantum.Tests
             PlayerPrefs.SetFloat(VolumesKey.MasterVolume, 0.5f);
             PlayerPrefs.SetFloat(VolumesKey.SFXVolume, 0.5f);
             Assert.Equal(0.25f, VolumeUtil.getVolume(VolumesKey.SFXVolume), 3);
+            Assert.Equal(0.5f, VolumeUtil.getVolume(VolumesKey.MasterVolume), 3);
             Assert.Equal(0.4f, VolumeUtil.getVolume(VolumesKey.AmbientVolume), 3); // unstored: VolumeData's ambient default 0.8
         }
     }

@@ -261,6 +261,7 @@ namespace Quantum.Tests
         {
             var api = new UnityAPIClient(APIEndpoint.BaseApiUrl);
             UnityBearerLoginRegister.inject(api);
+            Assert.True(api.isTokenNull());
             string path = "saves/" + Guid.NewGuid().ToString("N");
             bool called = false;
             var log = new StringWriter();
@@ -269,13 +270,14 @@ namespace Quantum.Tests
             try
             {
                 api.sendPost<JObject>(path, new JObject { ["coins"] = 1 }, (_, _) => called = true, true);
+                api.sendMultipartPostWithHeaders<JObject>(new Dictionary<string, string>(), Url + "/api/" + path, new List<IMultipartFormSection>(), (_, _) => called = true, true);
                 StandInHost.RunFrames(2);
             }
             finally
             {
                 Console.SetOut(console);
             }
-            Assert.Contains("NullReferenceException: Please login first", log.ToString());
+            Assert.Equal(2, log.ToString().Split("NullReferenceException: Please login first").Length - 1);
             Assert.False(called);
 
             UnityWebRequest login = null;
@@ -289,6 +291,12 @@ namespace Quantum.Tests
             Assert.True(StandInHost.RunUntil(() => saved != null));
             Assert.Equal(5, (int)saved["coins"]);
             Assert.Equal(5, (int)Document("/api/" + path)["coins"]);
+
+            UnityWebRequest deleted = null;
+            api.sendDeleteWithHeaders<JObject>(new Dictionary<string, string>(), path, (_, r) => deleted = r, true);
+            Assert.True(StandInHost.RunUntil(() => deleted != null));
+            Assert.Equal(200L, deleted.responseCode);
+            Assert.Null(Document("/api/" + path));
         }
     }
 

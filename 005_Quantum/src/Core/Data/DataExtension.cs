@@ -23,7 +23,7 @@ namespace Quantum.Core.Data.Extensions
                 // not stop the rest.
                 try
                 {
-                    _jObject[_key] = JToken.FromObject(_value);
+                    _jObject[_key] = _value != null ? JToken.FromObject(_value) : JValue.CreateNull();
                 }
                 catch (System.Exception)
                 {

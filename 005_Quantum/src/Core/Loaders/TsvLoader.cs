@@ -211,6 +211,8 @@ namespace Quantum.Core.Loaders
         private static string[] getHeaders(string stringOfFile)
         {
             string[] headers = new string[1];
+            // The line break that ends the last line starts no row of its own.
+            stringOfFile = stringOfFile.TrimEnd('\r', '\n');
             // A file containing any CRLF is split on CRLF only, so stray lone newlines stay inside
             // a line.
             if (stringOfFile.IndexOf("\r\n") != -1)

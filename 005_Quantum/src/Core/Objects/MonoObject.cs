@@ -40,18 +40,18 @@ namespace Quantum.Core.Objects
         }
         /// <summary>
         /// Only looks up when the field is still unset, so values assigned in the inspector are
-        /// kept.
+        /// kept; an engine object that reads as null, such as a destroyed one, counts as unset.
         /// </summary>
         protected void injectNull<T>(ref T _var)
         {
-            if (_var == null)
+            if (_var == null || _var.Equals(null))
             {
                 ReferenceInjector.inject(ref _var, this.transform);
             }
         }
         protected void injectNull<T>(ref T _var, string _identifier)
         {
-            if (_var == null)
+            if (_var == null || _var.Equals(null))
             {
                 ReferenceInjector.inject(ref _var, _identifier, this.transform);
             }

@@ -43,8 +43,13 @@ namespace Quantum.Core.Processes
 
         private void removeSingleton()
         {
-            // Any later copy destroys its whole GameObject so a single instance stays registered.
-            if (instance != null && this != instance)
+            // The first instance to wake registers itself; any later copy destroys its whole
+            // GameObject so a single instance stays registered.
+            if (instance == null)
+            {
+                instance = this;
+            }
+            else if (this != instance)
             {
                 Destroy(this.gameObject);
             }

@@ -42,7 +42,8 @@ namespace Quantum.Core.Data.Transient
         
         public T? getPrevValue<T>()
         {
-            return prevValue!.ToObject<T>();
+            // A first assignment has no previous value, which reads as the default.
+            return prevValue != null ? prevValue.ToObject<T>() : default;
         }
         public T? getPrevObjectValue<T>() where T : UnityEngine.Object
         {

@@ -189,7 +189,7 @@ namespace Quantum.Core.Data.Transient
 
         private T getUnityObjectAttribute<T>(string _id)
         {
-            if (!hasAttribute(_id)) return default(T);
+            if (!hasObjectAttribute(_id)) return default(T);
             Object attribute = unityObjectAttributes[_id];
             if (attribute is T validAttribute)
             {

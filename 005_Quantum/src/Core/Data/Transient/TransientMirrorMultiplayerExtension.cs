@@ -41,8 +41,9 @@ namespace Quantum.Core.Data.Transient
 
                 return transient.changeInstanceReference();
             }
-            catch (Exception)
+            catch (Exception _exception)
             {
+                Debug.LogException(_exception);
                 Debug.LogWarning("Transient could not be read. Ensure SyncVar transient is initialized with a default value in Awake() using Transient.make(_trackInstance: false).");
                 return null;
             }

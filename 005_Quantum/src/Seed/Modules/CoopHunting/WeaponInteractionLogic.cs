@@ -42,6 +42,8 @@ namespace Quantum.Seed.Modules.CoopHunting
         protected virtual void enableTriggerAction()
         {
             var triggerAction = this.getTriggerInputAction();
+            // Removed first, so going from one weapon straight to another keeps one handler.
+            triggerAction.performed -= onTriggered;
             triggerAction.performed += onTriggered;
             triggerAction.Enable();
         }

@@ -184,8 +184,9 @@ namespace Quantum.Seed.Modules.FSandbox {
 
         [Command]
         protected virtual void cmdPickupItem(NetworkIdentity _itemNetIdentity) {
-            // The identity arrives null if the item no longer exists on the server.
-            if (_itemNetIdentity == null || !isWithinReach(_itemNetIdentity.transform.position)) {
+            // The identity arrives null if the item no longer exists on the server. A player who
+            // already holds an item, whose sync has not reached the client yet, picks up nothing.
+            if (heldItem != null || _itemNetIdentity == null || !isWithinReach(_itemNetIdentity.transform.position)) {
                 return;
             }
 

@@ -142,13 +142,16 @@ namespace Quantum.Seed.Modules.Inventory
         public abstract void cmdTransfer(ITransient _item, NetworkIdentity _target, bool _transferRelations);
         
         /// <summary>
-        /// The remove result is ignored, so the item is added to the target even if it was not in
-        /// this inventory. The item is never destroyed here.
+        /// An item that is not in this inventory is not added to the target. The item is never
+        /// destroyed here.
         /// </summary>
         [Server]
         public virtual void transfer(ITransient _item, IInventorySystem _target, bool _transferRelations)
         {
-            this.remove(_item, false, _transferRelations);
+            if (!this.remove(_item, false, _transferRelations))
+            {
+                return;
+            }
 
             _target.add(_item, _transferRelations);
 

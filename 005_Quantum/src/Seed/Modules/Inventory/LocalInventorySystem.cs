@@ -73,7 +73,10 @@ namespace Quantum.Seed.Modules.Inventory
         
         public virtual void transfer(ITransient _item, IInventorySystem _target, bool _transferRelations)
         {
-            this.remove(_item, false, _transferRelations);
+            if (!this.remove(_item, false, _transferRelations))
+            {
+                return;
+            }
 
             _target.add(_item, _transferRelations);
 

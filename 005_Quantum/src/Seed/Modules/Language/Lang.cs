@@ -80,7 +80,7 @@ namespace Quantum.Seed.Modules.Language
             }
             else
             {
-                if (this.__sentences.ContainsKey(this.__pkActiveLanguage) == false)
+                if (this.__sentences == null || this.__sentences.ContainsKey(this.__pkActiveLanguage) == false)
                 {
                     return sanitize(_original);
                 }
@@ -211,9 +211,9 @@ namespace Quantum.Seed.Modules.Language
         }
 
         /// <summary>
-        /// The row list is filled by the loader and read only in the completion callback. Errors go
-        /// to an empty handler, so a failed file never completes and the overall completion count
-        /// is never reached.
+        /// The row list is filled by the loader and read only in the completion callback. A file
+        /// that fails to load still completes, without a table, so the overall completion count is
+        /// reached and its keys fall back to themselves.
         /// </summary>
         public void loadSingleLanguage(String _pkLanguage, String _fileLangURL, Action _onComplete)
         {
@@ -228,14 +228,18 @@ namespace Quantum.Seed.Modules.Language
                 {
                     this.onCompleteLoadFile(_pkLanguage, __languageContentDict, __languages, _onComplete);
                 },
-                this.onErrorLoadFile,
+                () =>
+                {
+                    this.onErrorLoadFile(_onComplete);
+                },
                 false,
                 true
             );
         }
 
-        private void onErrorLoadFile()
+        private void onErrorLoadFile(Action _onComplete)
         {
+            _onComplete.Invoke();
         }
 
         private void onCompleteLoadFile(String _pkLanguage, Dictionary<String, String> _languageContentDict, List<ArrayList> _translatedStrings, Action _onComplete)
@@ -492,13 +496,13 @@ namespace Quantum.Seed.Modules.Language
         }
 
         /// <summary>
-        /// The list is split on ';' with no trimming, so spaces or a trailing newline become part
-        /// of a name and its file path; a trailing ';' adds an empty name. This replaces any list
-        /// passed to setLanguages.
+        /// The list is split on ';' and each name trimmed, so spaces and a trailing newline are
+        /// dropped; a trailing ';' adds an empty name. This replaces any list passed to
+        /// setLanguages.
         /// </summary>
         private void processListLoadLanguage(String _listLanguage, Action _onComplete = null)
         {
-            String[] listLanguage = _listLanguage.Split(';');
+            String[] listLanguage = _listLanguage.Split(';', StringSplitOptions.TrimEntries);
 
             this.languages = new List<String>();
 
@@ -541,8 +545,8 @@ namespace Quantum.Seed.Modules.Language
         }
 
         /// <summary>
-        /// Completion fires only when every listed file has loaded; for example, with 3 languages
-        /// it fires on the third callback. If one file fails, it never fires.
+        /// Completion fires only when every listed file has loaded or failed; for example, with 3
+        /// languages it fires on the third callback.
         /// </summary>
         private void onCompleteLoadALanguage(Action _onComplete = null)
         {

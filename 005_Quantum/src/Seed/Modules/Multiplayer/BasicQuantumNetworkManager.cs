@@ -46,6 +46,7 @@ namespace Quantum.Seed.Modules.Multiplayer
         public override void OnStopServer()
         {
             base.OnStopServer();
+            players.Clear();
             setMemberStatusAsSinglePlayer();
         }
 
@@ -192,6 +193,12 @@ namespace Quantum.Seed.Modules.Multiplayer
         {
             base.OnClientDisconnect();
 
+            // A participant whose link to the host ends plays alone again.
+            if (isClient())
+            {
+                setMemberStatusAsSinglePlayer();
+            }
+
             Client_OnClientDisconnect?.Invoke();
         }
 
@@ -224,7 +231,8 @@ namespace Quantum.Seed.Modules.Multiplayer
 
         /// <summary>
         /// The host's own player is the first entry, so a second player means another peer has
-        /// joined and this side becomes HOST. The list is never pruned on disconnect.
+        /// joined and this side becomes HOST. The list is emptied when the server stops, but never
+        /// pruned on disconnect.
         /// </summary>
         protected virtual void addMultiplayerPlayer(NetworkConnectionToClient _connection, GameObject _gameObject)
         {

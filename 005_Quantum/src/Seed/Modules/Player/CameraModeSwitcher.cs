@@ -25,6 +25,11 @@ namespace Quantum.Seed.Modules.Player
             InputManager.Camera.SwitchCameraMode.started += OnSwitchCameraMode;
         }
 
+        private void OnDestroy()
+        {
+            InputManager.Camera.SwitchCameraMode.started -= OnSwitchCameraMode;
+        }
+
         private void OnSwitchCameraMode(InputAction.CallbackContext context)
         {
             if (!isLocalPlayer) 

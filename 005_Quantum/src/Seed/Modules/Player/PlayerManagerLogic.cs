@@ -131,6 +131,7 @@ namespace Quantum.Seed.Modules.Player {
         }
 
         protected virtual void OnDestroy() {
+            OnlinePlayerLogic.Client_OnStartLocalPlayer -= onPlayerStartLocalPlayer;
             playerFactory.getOfflinePlayerData()?.destroy(false);
         }
 

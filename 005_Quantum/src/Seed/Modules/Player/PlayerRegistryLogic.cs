@@ -88,8 +88,16 @@ namespace Quantum.Seed.Modules.Player {
             players[player.getNetIdentity()] = player;
         }
 
+        /// <summary>
+        /// Mirror fills _sender with the calling client's connection; a client may set only its own
+        /// player's data. A direct call on the server passes no sender.
+        /// </summary>
         [Command(requiresAuthority = false)]
-        public void cmdSetPlayerData(NetworkIdentity _player, ITransient _offlinePlayerData) {
+        public void cmdSetPlayerData(NetworkIdentity _player, ITransient _offlinePlayerData, NetworkConnectionToClient _sender = null) {
+            if (_sender != null && _player.connectionToClient != _sender) {
+                return;
+            }
+
             server_setPlayerData(_player, _offlinePlayerData);
         }
 
@@ -113,7 +121,7 @@ namespace Quantum.Seed.Modules.Player {
         }
 
         private static void updatePlayerData(IOnlinePlayerData _playerData) {
-            NetworkIdentity player1Identity = NetworkServer.spawned[_playerData.getNetId()];
+            NetworkServer.spawned.TryGetValue(_playerData.getNetId(), out NetworkIdentity player1Identity);
 
             IOnlinePlayer player1 = player1Identity?.GetComponent<IOnlinePlayer>();
             if (player1 != null) {

@@ -163,7 +163,7 @@ namespace Quantum.Seed.Modules.SaveLoad {
         }
 
         public void save(string _slotName) {
-            // Reads the existing file first, because a client reuses parts of its earlier save.
+            // A client reads the existing file first, because it reuses parts of its earlier save.
             JObject _saveData = getSaveData(_slotName);
             OnBeforeSave?.Invoke(_saveData);
             string _saveDataPath = config.getSaveFilePath(_slotName);
@@ -177,8 +177,8 @@ namespace Quantum.Seed.Modules.SaveLoad {
         }
 
         private JObject getSaveData(string _slotName) {
-            JObject _standardSaveData = getSaveDataFromFile(_slotName);
             bool _isClient = !Facades.Seed.NetworkManager.isHostOrSinglePlayer();
+            JObject _standardSaveData = _isClient ? getSaveDataFromFile(_slotName) : null;
             Dictionary<Type, Dictionary<int, ITransient>> _transientTable =
                 BaseTransient.getAllTransientInstances();
             JObject _saveDataItems = new();

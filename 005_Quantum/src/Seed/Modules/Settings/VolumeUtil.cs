@@ -16,6 +16,9 @@ namespace Quantum.Seed.Modules.Settings {
 
         public static float getVolume(string _key){
             ensurePersistentExists();
+            if (_key == VolumesKey.MasterVolume) {
+                return getMasterVolume();
+            }
 
             float defaultValue = _key switch {
                 VolumesKey.BGMVolume     => volumePersistent.getDefaultVolumeBGM(),

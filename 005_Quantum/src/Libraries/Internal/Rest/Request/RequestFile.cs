@@ -23,8 +23,8 @@ namespace Quantum.Libraries.Internal.Rest.Request
 
         public string getFileName()
         {
-            // Only '/' is treated as a separator, so a path using '\' is returned whole.
-            string[] filePathSplit = content.Name.Split('/');
+            // Both '/' and '\' are treated as separators.
+            string[] filePathSplit = content.Name.Split('/', '\\');
             return filePathSplit[filePathSplit.Length - 1];
         }
 

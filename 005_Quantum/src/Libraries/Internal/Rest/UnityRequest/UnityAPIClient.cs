@@ -28,8 +28,8 @@ namespace Quantum.Libraries.Internal.Rest.UnityRequest
 
         public bool isTokenNull()
         {
-            // Throws if no verificator has been set or its token is null.
-            return unityAuthVerificator.getToken().Trim() == string.Empty || unityAuthVerificator.getToken().Trim() == "";
+            // With no verificator or no token set, the token counts as missing.
+            return unityAuthVerificator?.getToken() == null || unityAuthVerificator.getToken().Trim() == string.Empty || unityAuthVerificator.getToken().Trim() == "";
         }
 
         public void setBaseUrl(string _url)
@@ -126,6 +126,7 @@ namespace Quantum.Libraries.Internal.Rest.UnityRequest
         {
             // Unlike the other sends, the endpoint is used as the full URL and no timeout is set.
             UnityWebRequest _unityWebRequest = UnityWebRequest.Post(_endpoint, _formData);
+            _unityWebRequest = checkAuth(_unityWebRequest, _needAuth);
             _unityWebRequest.SetRequestHeader("Accept", "application/json");
 
             foreach (var _header in _headers)
@@ -236,7 +237,7 @@ namespace Quantum.Libraries.Internal.Rest.UnityRequest
         private IEnumerator executeDeleteRequestWithHeaders<T>(Dictionary<string, string> _headers, string _endpoint, Action<T, UnityWebRequest> _callback, bool _needAuth = false)
         {
             // https://forum.unity.com/threads/best-practices-for-api-calls-e-g-delete-put-get-and-post.518580/
-            UnityWebRequest _unityWebRequest = UnityWebRequest.Delete(_endpoint);
+            UnityWebRequest _unityWebRequest = UnityWebRequest.Delete(getCombinedUrl(baseApiUrl, _endpoint));
 
             var _requestData = new
             {

@@ -49,6 +49,7 @@ namespace Quantum.Seed.Modules.Steam.Lobby
         /// callback.
         /// </summary>
         private Action<RequestLobbyDataResult> OnRequestLobbyCompleted;
+        private ulong requestedLobbyId;
         public static SteamLobby getInstance() {
             return instance;
         }
@@ -160,18 +161,22 @@ namespace Quantum.Seed.Modules.Steam.Lobby
         public bool requestLobbyData(ulong _lobbyId, Action<RequestLobbyDataResult> _onRequestCompleted) {
             // Overwrites any earlier pending callback; only the latest requester is answered.
             OnRequestLobbyCompleted = _onRequestCompleted;
+            requestedLobbyId = _lobbyId;
             return SteamMatchmaking.RequestLobbyData(new CSteamID(_lobbyId));
         }
 
         /// <summary>
-        /// Fires for every lobby data update, not only ones this class requested, and clears the
-        /// callback after the first one.
+        /// Answers only the update of the requested lobby, and clears the callback after it.
         /// </summary>
         private void onRequestedLobbyData(LobbyDataUpdate_t param) {
+            if (param.m_ulSteamIDLobby != requestedLobbyId) {
+                return;
+            }
+
             RequestLobbyDataResult _result = new RequestLobbyDataResult(
                 param.m_bSuccess != 0, param.m_ulSteamIDLobby);
             OnRequestLobbyCompleted?.Invoke(_result);
-            // Cleared so later unrelated data updates do not call the same handler again.
+            // Cleared so later data updates of the same lobby do not call the same handler again.
             OnRequestLobbyCompleted = null;
         }
 
@@ -265,6 +270,12 @@ namespace Quantum.Seed.Modules.Steam.Lobby
         }
 
         private void onLobbyEntered(LobbyEnter_t callback) {
+            // A full, closed or missing lobby is not entered.
+            if (callback.m_EChatRoomEnterResponse != (uint)EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess) {
+                Debug.Log("Not entered!");
+                return;
+            }
+
             ulong _userId = callback.m_ulSteamIDLobby;
             // Despite its name, _userId holds the lobby ID; the owner decides host versus client.
             ulong _hostId = (ulong)SteamMatchmaking.GetLobbyOwner(new CSteamID(_userId));
