@@ -47,18 +47,20 @@ namespace Photon.Web.Api.Client
         private HttpClient GetHttpClient()
         {
             lock (LoadedProxyParts)
-            if (HttpClient == null)
             {
-                HttpClient = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.Deflate | DecompressionMethods.GZip }, true)
+                if (HttpClient == null)
                 {
-                    BaseAddress = BaseAddress,
-                    Timeout = TimeSpan.FromMinutes(10),
-                };
-                HttpClient.DefaultRequestHeaders.Accept.Clear();
-                HttpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            }
+                    HttpClient = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.Deflate | DecompressionMethods.GZip }, true)
+                    {
+                        BaseAddress = BaseAddress,
+                        Timeout = TimeSpan.FromMinutes(10),
+                    };
+                    HttpClient.DefaultRequestHeaders.Accept.Clear();
+                    HttpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                }
 
-            return HttpClient;
+                return HttpClient;
+            }
         }
 
         private ConcurrentDictionary<Type, Lazy<ProxyPartBase>> LoadedProxyParts = new ConcurrentDictionary<Type, Lazy<ProxyPartBase>>();
