@@ -130,9 +130,9 @@ namespace Quantum.Server.Entities
 			base.CopyTracePropertiesFrom( changeSet );
 
 			// A source that is not a client session change set leaves ClientSessionId as it is.
-			var tRevised = changeSet as ClientSessionInitiatedChangeSet;
-			if( tRevised != null )
-				ClientSessionId = tRevised.ClientSessionId;
+			var tSource = changeSet as ClientSessionInitiatedChangeSet;
+			if( tSource != null )
+				ClientSessionId = tSource.ClientSessionId;
 		}
 
 		/// <summary>

@@ -131,9 +131,9 @@ namespace Quantum.Server.Entities
 			base.CopyTracePropertiesFrom( changeSet );
 
 			// Sources of a less derived type leave PairedClientId untouched.
-			var tRevised = changeSet as PairedClientInitiatedChangeSet;
-			if( tRevised != null )
-				PairedClientId = tRevised.PairedClientId;
+			var tSource = changeSet as PairedClientInitiatedChangeSet;
+			if( tSource != null )
+				PairedClientId = tSource.PairedClientId;
 		}
 
 		/// <summary>

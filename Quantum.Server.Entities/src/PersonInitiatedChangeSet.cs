@@ -128,9 +128,9 @@ namespace Quantum.Server.Entities
 
 			// Only person-initiated sources, including derived types, supply a PersonId; others
 			// leave it unchanged.
-			var tRevised = changeSet as PersonInitiatedChangeSet;
-			if( tRevised != null )
-				PersonId = tRevised.PersonId;
+			var tSource = changeSet as PersonInitiatedChangeSet;
+			if( tSource != null )
+				PersonId = tSource.PersonId;
 		}
 
 		/// <summary>
