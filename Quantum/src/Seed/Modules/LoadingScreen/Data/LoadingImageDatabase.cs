@@ -51,8 +51,8 @@ namespace Quantum.Seed.Modules.LoadingScreen.Data
         {
             // The int overload excludes the upper bound, so the index stays in range. An empty
             // list would throw here.
-            var length = Random.Range(0, _persistents.Count);
-            return _persistents[length].getAttribute<Sprite>("image");
+            var randomIndex = Random.Range(0, _persistents.Count);
+            return _persistents[randomIndex].getAttribute<Sprite>("image");
         }
     }
 }
