@@ -32,7 +32,7 @@ namespace Quantum.Seed.Extensions
         }
         public static void OnHover(this Button _btn, Action _onEnter = null, Action _onExit = null, bool _withSound = true)
         {
-            Action _onEnterAsync = () =>
+            Action _onEnterWithSound = () =>
             {
                 if (_withSound) DDOLSingleton<SoundManager>.getInstance().play(KeySfx, "Sounds/SFX/Hover");
 
@@ -43,7 +43,7 @@ namespace Quantum.Seed.Extensions
             // Reuses the existing ButtonHover so repeated calls overwrite callbacks instead of
             // stacking components.
             if (_buttonHover == null) _buttonHover = _btn.gameObject.AddComponent<ButtonHover>();
-            _buttonHover.setOnHoverEnter(_onEnterAsync);
+            _buttonHover.setOnHoverEnter(_onEnterWithSound);
             _buttonHover.setOnHoverExit(_onExit);
         }
     }
