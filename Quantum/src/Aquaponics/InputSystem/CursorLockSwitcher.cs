@@ -41,13 +41,13 @@ namespace Aquaponics.InputSystem
             InputManager.Player.ShowCursor.canceled += onCanceledShowCursor;
         }
 
-        private void onStartedShowCursor(InputAction.CallbackContext _obj)
+        private void onStartedShowCursor(InputAction.CallbackContext _context)
         {
             Debug.Log("unlockCursor");
             showCursor();
         }
 
-        private void onCanceledShowCursor(InputAction.CallbackContext _obj)
+        private void onCanceledShowCursor(InputAction.CallbackContext _context)
         {
             // While a forced show is active, releasing the show key must not lock the cursor
             // again.
