@@ -146,10 +146,9 @@ namespace Quantum.Seed.Modules.SaveLoad {
             try {
                 // The handler type comes from the type and assembly names stored in the file; an
                 // unknown type is logged and skipped rather than stopping the load.
-                ISaveLoadHandler _saveLoadHandler = (ISaveLoadHandler) Transient<TransientFactory>.make(
+                return (ISaveLoadHandler) Transient<TransientFactory>.make(
                     System.Type.GetType($"{_instanceTypeString},{_instanceAssemblyName}"), null, false
                 );
-                return _saveLoadHandler;
             } catch (System.Exception _exception) {
                 Debug.LogException(_exception);
                 return null;
@@ -252,11 +251,10 @@ namespace Quantum.Seed.Modules.SaveLoad {
                 _dataArray.Add(_transientData);
             }
 
-            JObject _saveDataItem = new() {
+            return new JObject {
                 [DataKey] = _dataArray,
                 [MetadataKey] = _saveLoadHandler.getSaveDataMetadata()
             };
-            return _saveDataItem;
         }
     }
 }
