@@ -43,15 +43,15 @@ namespace Quantum.Seed.Modules.LoadingScreen.Data
         /// </summary>
         private string getRandomTextWithoutSceneName()
         {
-            var databases = getTsvData();
+            var persistents = getTsvData();
 
-            if (databases.Count == 0)
+            if (persistents.Count == 0)
             {
                 return null;
             }
 
-            var randomIndex = Random.Range(0, databases.Count);
-            return databases[randomIndex].getAttribute<string>("text");
+            var randomIndex = Random.Range(0, persistents.Count);
+            return persistents[randomIndex].getAttribute<string>("text");
         }
 
         public string getLatestText()
