@@ -5,6 +5,6 @@ namespace Quantum.Libraries.Internal.Rest.Auth {
         /// <summary>
         /// Returns a request, and callers should send the returned one.
         /// </summary>
-        IRestRequest verifyIdentity(IRestRequest _unityWebRequest);
+        IRestRequest verifyIdentity(IRestRequest _restRequest);
     }
 }

@@ -8,6 +8,6 @@ namespace Quantum.Libraries.Internal.Rest.UnityAuth {
     public interface IUnityAuthVerificator {
         void setToken(string _token);
         string getToken();
-        UnityWebRequest verifyIdentity(UnityWebRequest _restRequest); 
+        UnityWebRequest verifyIdentity(UnityWebRequest _unityWebRequest); 
     }
 }
