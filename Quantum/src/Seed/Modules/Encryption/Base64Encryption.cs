@@ -16,8 +16,8 @@ namespace Quantum.Seed.Modules.Encryption
 
         public static string decrypt(string _encryptedText, string _salt, int _iteration = 3)
         {
-            string reResult = StringConverter.toSha256(_salt, SHA256Encoding.Hex);
-            string result = _encryptedText.removeFirst(reResult);// remove the salt in the first hash
+            string saltHash = StringConverter.toSha256(_salt, SHA256Encoding.Hex);
+            string result = _encryptedText.removeFirst(saltHash);// remove the salt in the first hash
             for (int i = 0; i < _iteration; i++)
             {
                 result = result.fromBase64();
