@@ -96,11 +96,11 @@ namespace Quantum.Seed.Modules.ServerRequest {
         
         public void sendConfirmAdminChoice(int _idOnServer, Action<JObject, UnityWebRequest> _onConfirmAdminChoice){
             string url = APIEndpoint.PostGalleryConfirmAdminChoice.Replace("{ID}", _idOnServer.ToString());
-            JObject dumpFormData = new JObject();
+            JObject emptyFormData = new JObject();
             unityAPIRequest.sendPostWithHeaders(
                 getConsoleEvdeviaHeaders(), 
                 url, 
-                dumpFormData, 
+                emptyFormData, 
                 _onConfirmAdminChoice
             );
         }
