@@ -349,25 +349,21 @@ namespace Quantum.Seed.Modules.Language
 
             while (_original.IndexOf("{BOLD}", StringComparison.Ordinal) != -1)
             {
-                String boldCover = "<b>";
-                _original = _original.Replace("{BOLD}", boldCover);
+                _original = _original.Replace("{BOLD}", "<b>");
             }
 
             while (_original.IndexOf("{ENDBOLD}", StringComparison.Ordinal) != -1)
             {
-                String boldCover = "</b>";
-                _original = _original.Replace("{ENDBOLD}", boldCover);
+                _original = _original.Replace("{ENDBOLD}", "</b>");
             }
             while (_original.IndexOf("{ITALIC}", StringComparison.Ordinal) != -1)
             {
-                String italicCover = "<i>";
-                _original = _original.Replace("{ITALIC}", italicCover);
+                _original = _original.Replace("{ITALIC}", "<i>");
             }
 
             while (_original.IndexOf("{ENDITALIC}", StringComparison.Ordinal) != -1)
             {
-                String italicCover = "</i>";
-                _original = _original.Replace("{ENDITALIC}", italicCover);
+                _original = _original.Replace("{ENDITALIC}", "</i>");
             }
 
             return _original;
