@@ -64,8 +64,7 @@ namespace Quantum.Seed.Modules.Encryption
                 {
                     using (var sr = new StreamReader(cs))
                     {
-                        var plainText = sr.ReadToEnd();
-                        return plainText;
+                        return sr.ReadToEnd();
                     }
                 }
             }
