@@ -178,16 +178,16 @@ namespace Quantum.Libraries.Internal.Rest.UnityRequest
         /// An absolute second URL wins; otherwise exactly one slash joins them, e.g. "a.com/api/" +
         /// "/users" gives "a.com/api/users".
         /// </summary>
-        private string getCombinedUrl(string _uri1, string _uri2)
+        private string getCombinedUrl(string _baseUrl, string _endpoint)
         {
-            if (_uri2.Contains("http://") || _uri2.Contains("https://"))
+            if (_endpoint.Contains("http://") || _endpoint.Contains("https://"))
             {
-                return _uri2;
+                return _endpoint;
             }
 
-            _uri1 = _uri1.TrimEnd('/');
-            _uri2 = _uri2.TrimStart('/');
-            return _uri1 + "/" + _uri2;
+            _baseUrl = _baseUrl.TrimEnd('/');
+            _endpoint = _endpoint.TrimStart('/');
+            return _baseUrl + "/" + _endpoint;
         }
 
         public void sendPut<T>(string _endpoint, JObject _requestBody, Action<T, UnityWebRequest> _callback, bool _needAuth = false)
