@@ -218,15 +218,15 @@ namespace Quantum.Seed.Modules.Language
         public void loadSingleLanguage(String _pkLanguage, String _fileLangURL, Action _onComplete)
         {
             var __languageContentDict = new Dictionary<String, String>();
-            List<ArrayList> __languages = new List<ArrayList>();
+            List<ArrayList> __translatedStrings = new List<ArrayList>();
             var tsvLoader = new TsvLoader();
 
             tsvLoader.toArrayList(
                 _fileLangURL,
-                ref __languages,
+                ref __translatedStrings,
                 () =>
                 {
-                    this.onCompleteLoadFile(_pkLanguage, __languageContentDict, __languages, _onComplete);
+                    this.onCompleteLoadFile(_pkLanguage, __languageContentDict, __translatedStrings, _onComplete);
                 },
                 () =>
                 {
