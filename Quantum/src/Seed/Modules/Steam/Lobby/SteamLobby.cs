@@ -276,17 +276,17 @@ namespace Quantum.Seed.Modules.Steam.Lobby
                 return;
             }
 
-            ulong _userId = callback.m_ulSteamIDLobby;
-            // Despite its name, _userId holds the lobby ID; the owner decides host versus client.
-            ulong _hostId = (ulong)SteamMatchmaking.GetLobbyOwner(new CSteamID(_userId));
+            ulong _lobbyId = callback.m_ulSteamIDLobby;
+            // The owner decides host versus client.
+            ulong _hostId = (ulong)SteamMatchmaking.GetLobbyOwner(new CSteamID(_lobbyId));
             string _lobbyName = SteamMatchmaking.GetLobbyData(new CSteamID(callback.m_ulSteamIDLobby), LOBBY_NAME_KEY);
             string _hostName = _hostId == (ulong)SteamUser.GetSteamID() ?
                 SteamFriends.GetPersonaName() :
                 SteamFriends.GetFriendPersonaName(new CSteamID(_hostId));
 
 
-            Debug.Log($"Enter {_lobbyName} / {_userId}");
-            currentLobby = new LobbyData(_userId, _lobbyName, _hostId, _hostName);
+            Debug.Log($"Enter {_lobbyName} / {_lobbyId}");
+            currentLobby = new LobbyData(_lobbyId, _lobbyName, _hostId, _hostName);
 
             //If you are the host
             if (_hostId == (ulong)SteamUser.GetSteamID()) {
