@@ -60,13 +60,13 @@ namespace Quantum.Seed.Modules.Steam.StatsAndAchievements
         /// <returns></returns>
         public string getSteamAPIAchievementId(int _achievementId)
         {
-            string statId = "";
+            string steamAchievementId = "";
             AchievementDataSteam achievement = this.getAchievement(_achievementId);
             if (achievement != null)
             {
-                statId = achievement.getSteamAPIAchievementID();
+                steamAchievementId = achievement.getSteamAPIAchievementID();
             }
-            return statId;
+            return steamAchievementId;
         }
 
         /// <summary>
