@@ -624,9 +624,9 @@ namespace Quantum.Seed.Modules.Steam.StatsAndAchievements
 
                 // This size value is computed from the same width and height as the buffer above
                 // and is passed to Steam as the destination size.
-                int offsetImage = (int)(width * height) * 4 * 2;
+                int imageSize = (int)(width * height) * 4 * 2;
 
-                if (SteamUtils.GetImageRGBA(_imageId, image, offsetImage))
+                if (SteamUtils.GetImageRGBA(_imageId, image, imageSize))
                 {
                     // Width and height come from Steam's image size. The texture is RGBA32 with no
                     // mipmaps and linear color.
