@@ -57,7 +57,7 @@ namespace Quantum.Seed.Modules.Steam.StatsAndAchievements
         public JObject getJAchievementData()
         {
             JObject achievementData = new JObject();
-            achievementData.Add("eAchievementID", System.Convert.ToInt32(achievementId));
+            achievementData.Add("eAchievementID", achievementId);
             achievementData.Add("achievementName", achievementName);
             achievementData.Add("description", description);
             achievementData.Add("iconId", iconId);
