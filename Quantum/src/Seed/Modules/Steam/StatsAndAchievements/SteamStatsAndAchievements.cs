@@ -257,9 +257,9 @@ namespace Quantum.Seed.Modules.Steam.StatsAndAchievements
             {
                 return;
             }
-            foreach (var eStatsData in mappingDataSteamStats.getStatsIds())
+            foreach (var statId in mappingDataSteamStats.getStatsIds())
             {
-                loadStatFromSteam(eStatsData);
+                loadStatFromSteam(statId);
             }
         }
 
