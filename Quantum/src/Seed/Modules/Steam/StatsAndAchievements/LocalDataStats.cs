@@ -56,9 +56,9 @@ namespace Quantum.Seed.Modules.Steam.StatsAndAchievements
         {
             // A stored 0 and a missing stat read the same.
             int value = 0;
-            if (this.localDataStats.TryGetValue(_eStats, out int buffValue))
+            if (this.localDataStats.TryGetValue(_eStats, out int storedValue))
             {
-                value = buffValue;
+                value = storedValue;
             }
             return value;
         }
