@@ -15,8 +15,7 @@ namespace Quantum.Core.Converters
         {
             using (var sha256 = SHA256.Create())
             {
-                Encoding utf8 = Encoding.UTF8;
-                var byteData = sha256.ComputeHash(utf8.GetBytes(_string));
+                var byteData = sha256.ComputeHash(Encoding.UTF8.GetBytes(_string));
 
                 if (_encoding == SHA256Encoding.Hex)
                 {
