@@ -47,8 +47,7 @@ namespace Quantum.Core.Data.Attribute
 
         private JToken convertSpecialAttribute(JToken _attribute)
         {
-            _attribute = new BooleanConverter().convertAttribute(_attribute) ?? _attribute; 
-            return _attribute;
+            return new BooleanConverter().convertAttribute(_attribute) ?? _attribute;
         }
 
         private JToken getAttributeFromSerializeField(FieldInfo _property)

@@ -288,8 +288,7 @@ namespace Quantum.Core.Data.Transient
 
         private JToken convertSpecialAttribute(JToken _attribute)
         {
-            _attribute = new BooleanConverter().convertAttribute(_attribute) ?? _attribute;
-            return _attribute;
+            return new BooleanConverter().convertAttribute(_attribute) ?? _attribute;
         }
 
         public override bool hasAttribute(string _id)
