@@ -39,8 +39,8 @@ namespace Quantum.Core.Injector
                 Debug.LogError(_identifier + " identifier not found");
                 return;
             }
-            var _container = _target.childCount;
-            for (var i = 0; i < _container; i++)
+            var _childCount = _target.childCount;
+            for (var i = 0; i < _childCount; i++)
             {
                 _var[i] = _target.GetChild(i).GetComponent<T>();
             }
