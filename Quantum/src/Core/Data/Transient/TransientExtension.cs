@@ -14,9 +14,9 @@ namespace Quantum.Core.Data.Transient
                 throw new ArgumentNullException(_source == null ? "_source" : "_destination");
             }
 
-            for (Type class_ = _source.GetType(); class_ != null; class_ = class_.BaseType)
+            for (Type type = _source.GetType(); type != null; type = type.BaseType)
             {
-                foreach (FieldInfo fieldInfo in class_.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                foreach (FieldInfo fieldInfo in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
                     if (fieldInfo.IsStatic || fieldInfo.IsLiteral)
                     {
