@@ -50,30 +50,30 @@ namespace Quantum.Core.Data.Attribute
             return new BooleanConverter().convertAttribute(_attribute) ?? _attribute;
         }
 
-        private JToken getAttributeFromSerializeField(FieldInfo _property)
+        private JToken getAttributeFromSerializeField(FieldInfo _field)
         {
-            if (_property.FieldType == typeof(int) ||
-                _property.FieldType == typeof(float) ||
-                _property.FieldType == typeof(string) ||
-                _property.FieldType == typeof(bool) ||
-                _property.FieldType.IsEnum ||
-                _property.FieldType == typeof(Vector2) ||
-                _property.FieldType == typeof(Vector3) ||
-                _property.FieldType == typeof(Vector4) ||
-                _property.FieldType == typeof(Quaternion) ||
-                _property.FieldType == typeof(Color) ||
-                _property.FieldType == typeof(Rect) ||
-                _property.FieldType == typeof(bool3))
+            if (_field.FieldType == typeof(int) ||
+                _field.FieldType == typeof(float) ||
+                _field.FieldType == typeof(string) ||
+                _field.FieldType == typeof(bool) ||
+                _field.FieldType.IsEnum ||
+                _field.FieldType == typeof(Vector2) ||
+                _field.FieldType == typeof(Vector3) ||
+                _field.FieldType == typeof(Vector4) ||
+                _field.FieldType == typeof(Quaternion) ||
+                _field.FieldType == typeof(Color) ||
+                _field.FieldType == typeof(Rect) ||
+                _field.FieldType == typeof(bool3))
             { 
-                return JToken.FromObject(_property.GetValue(target));
+                return JToken.FromObject(_field.GetValue(target));
             }
 
             return null;
         }
 
-        private UnityEngine.Object getUnityObjectAttributeFromSerializeField(FieldInfo _property)
+        private UnityEngine.Object getUnityObjectAttributeFromSerializeField(FieldInfo _field)
         {
-            if (_property.GetValue(target) is UnityEngine.Object objectAttribute)
+            if (_field.GetValue(target) is UnityEngine.Object objectAttribute)
             {
                 return objectAttribute;
             }
