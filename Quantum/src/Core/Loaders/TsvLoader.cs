@@ -134,13 +134,13 @@ namespace Quantum.Core.Loaders
 
         private void onCompleteLoadTSV(string _args, bool _includeHeader, bool _toStringAll)
         {
-            string[] row = getHeaders(_args);
+            string[] lines = getLines(_args);
             // With _includeHeader false the first line is skipped; output row i then holds file
             // line i+1.
             int startIndex = (_includeHeader) ? 0 : 1;
-            for (int i = 0; (i + startIndex) < row.Length; i++)
+            for (int i = 0; (i + startIndex) < lines.Length; i++)
             {
-                string[] column = getSplittedColumns(row[i + startIndex]);
+                string[] column = getSplittedColumns(lines[i + startIndex]);
                 // Add new row
                 if (this.array2D.Count <= i)
                 {
@@ -175,18 +175,18 @@ namespace Quantum.Core.Loaders
 
         private void onCompleteLoadTSVToJArray(string _args, bool _includeHeader, bool _toStringAll)
         {
-            string[] row = getHeaders(_args);
+            string[] lines = getLines(_args);
             List<string> columns = new List<string>();
             // A file with no data lines yields an empty array, since only the header line exists.
-            string[] header = getSplittedColumns(row[0]);
+            string[] header = getSplittedColumns(lines[0]);
             for (int i = 0; i < header.Length; i++)
             {
                 columns.Add(header[i]);
             }
 
-            for (int i = 1; i < row.Length; i++)
+            for (int i = 1; i < lines.Length; i++)
             {
-                string[] colvalue = getSplittedColumns(row[i]);
+                string[] colvalue = getSplittedColumns(lines[i]);
                 var obj = new JObject();
                 for (int j = 0; j < colvalue.Length; j++)
                 {
@@ -206,11 +206,11 @@ namespace Quantum.Core.Loaders
         }
 
         /// <summary>
-        /// Splits the file into lines; despite the name it returns every line, not just the header.
+        /// Splits the file into lines.
         /// </summary>
-        private static string[] getHeaders(string stringOfFile)
+        private static string[] getLines(string stringOfFile)
         {
-            string[] headers = new string[1];
+            string[] lines = new string[1];
             // The line break that ends the last line starts no row of its own.
             stringOfFile = stringOfFile.TrimEnd('\r', '\n');
             // A file containing any CRLF is split on CRLF only, so stray lone newlines stay inside
@@ -218,16 +218,16 @@ namespace Quantum.Core.Loaders
             if (stringOfFile.IndexOf("\r\n") != -1)
             {
                 // files used /r/n
-                headers = stringOfFile.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                lines = stringOfFile.Split(new string[] { "\r\n" }, StringSplitOptions.None);
 
             }
             else
             {
                 // files used /n
-                headers = stringOfFile.Split(new string[] { "\n" }, StringSplitOptions.None);
+                lines = stringOfFile.Split(new string[] { "\n" }, StringSplitOptions.None);
             }
 
-            return headers;
+            return lines;
         }
 
         private static JToken getConvertedResult(bool _toStringAll, string value)
