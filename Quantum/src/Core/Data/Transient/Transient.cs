@@ -497,8 +497,8 @@ namespace Quantum.Core.Data.Transient
         private string getRelationForeignKey()
         {
             // Builds the foreign-key name from the concrete class name in snake case with
-            // "transient" and "data" removed, plus "_id". toSnakeCase is not shown, so its exact
-            // output is not known here. The key is written into each related record's metadata.
+            // "transient" and "data" removed, plus "_id". The key is written into each related
+            // record's metadata.
             return GetType().Name.toSnakeCase().Replace("transient", "").Replace("data", "") + "_id";
         }
 
