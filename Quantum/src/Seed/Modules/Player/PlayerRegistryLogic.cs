@@ -115,17 +115,17 @@ namespace Quantum.Seed.Modules.Player {
         }
 
         public override ITransient update(ITransient _item, bool _sendRelations) {
-            ITransient update = base.update(_item, _sendRelations);
-            updatePlayerData((IOnlinePlayerData) update);
-            return update;
+            ITransient updatedItem = base.update(_item, _sendRelations);
+            updatePlayerData((IOnlinePlayerData) updatedItem);
+            return updatedItem;
         }
 
         private static void updatePlayerData(IOnlinePlayerData _playerData) {
-            NetworkServer.spawned.TryGetValue(_playerData.getNetId(), out NetworkIdentity player1Identity);
+            NetworkServer.spawned.TryGetValue(_playerData.getNetId(), out NetworkIdentity playerIdentity);
 
-            IOnlinePlayer player1 = player1Identity?.GetComponent<IOnlinePlayer>();
-            if (player1 != null) {
-                player1.server_setPlayerData(_playerData);
+            IOnlinePlayer player = playerIdentity?.GetComponent<IOnlinePlayer>();
+            if (player != null) {
+                player.server_setPlayerData(_playerData);
             }
         }
 
