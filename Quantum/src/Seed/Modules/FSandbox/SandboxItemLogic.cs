@@ -66,8 +66,8 @@ namespace Quantum.Seed.Modules.FSandbox {
         [ServerCallback]
         protected virtual void server_dispatchOnPickedUpEvent() {
             if (isServer) {
-                Transform transform1 = transform;
-                Server_OnPickedUp?.Invoke(this, transform1.position, transform1.rotation);
+                Transform itemTransform = transform;
+                Server_OnPickedUp?.Invoke(this, itemTransform.position, itemTransform.rotation);
             }
         }
 
@@ -92,8 +92,8 @@ namespace Quantum.Seed.Modules.FSandbox {
         [ServerCallback]
         protected virtual void server_dispatchOnDroppedEvent() {
             if (isServer) {
-                Transform transform1 = transform;
-                Server_OnDropped?.Invoke(this, transform1.position, transform1.rotation);
+                Transform itemTransform = transform;
+                Server_OnDropped?.Invoke(this, itemTransform.position, itemTransform.rotation);
             }
         }
 
