@@ -138,9 +138,9 @@ namespace Quantum.Seed.Modules.FSandbox {
             // Leaves the item where it is. Rotation is captured before server_drop and restored
             // after it, so the item keeps the orientation it had.
             if (heldItem != null && heldItem.TryGetComponent(out ISandboxItem item)) {
-                Transform transform = item.getTransform();
-                Quaternion rot = transform.rotation;
-                item.server_drop(transform.position);
+                Transform itemTransform = item.getTransform();
+                Quaternion rot = itemTransform.rotation;
+                item.server_drop(itemTransform.position);
                 item.getTransform().rotation = rot;
                 heldItem = null;
             }
@@ -244,11 +244,11 @@ namespace Quantum.Seed.Modules.FSandbox {
         }
 
         protected virtual Vector3 getNearestGroundPosition() {
-            Transform transform1 = transform;
+            Transform playerTransform = transform;
             // Starts 2 units in front of the player and looks straight down with no length limit.
             // Ground at y=0 with fallbackDropHeight 3 gives y=3. With no ground below, the forward
             // point itself is used.
-            Vector3 possibleDropPosition = transform1.position + transform1.forward * 2;
+            Vector3 possibleDropPosition = playerTransform.position + playerTransform.forward * 2;
             if (Physics.Raycast(possibleDropPosition, Vector3.down, out RaycastHit hit, Mathf.Infinity, groundLayer)) {
                 return hit.point + Vector3.up * fallbackDropHeight;
             }
